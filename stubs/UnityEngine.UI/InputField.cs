@@ -1,0 +1,10 @@
+// Stand-in for the engine's legacy InputField (UnityEngine.UI): src only checks for the type; it holds its text.
+namespace UnityEngine.UI
+{
+    public class InputField : Selectable
+    {
+        [SerializeField] private string m_Text = "";
+
+        public string text { get => m_Text; set => m_Text = value ?? ""; }
+    }
+}

@@ -1,0 +1,382 @@
+// Stand-in for the engine's Matrix4x4 (UnityEngine): a column-major 4x4 float matrix (m<row><column>).
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Matrix4x4 : IEquatable<Matrix4x4>, IFormattable
+    {
+        // Field order is column by column, as the engine lays it out.
+        public float m00, m10, m20, m30;
+        public float m01, m11, m21, m31;
+        public float m02, m12, m22, m32;
+        public float m03, m13, m23, m33;
+
+        public Matrix4x4(Vector4 column0, Vector4 column1, Vector4 column2, Vector4 column3)
+        {
+            m00 = column0.x; m10 = column0.y; m20 = column0.z; m30 = column0.w;
+            m01 = column1.x; m11 = column1.y; m21 = column1.z; m31 = column1.w;
+            m02 = column2.x; m12 = column2.y; m22 = column2.z; m32 = column2.w;
+            m03 = column3.x; m13 = column3.y; m23 = column3.z; m33 = column3.w;
+        }
+
+        public float this[int row, int column]
+        {
+            get => this[row + column * 4];
+            set => this[row + column * 4] = value;
+        }
+
+        // Index = row + column * 4.
+        public float this[int index]
+        {
+            get
+            {
+                switch (index)
+                {
+                    case 0: return m00; case 1: return m10; case 2: return m20; case 3: return m30;
+                    case 4: return m01; case 5: return m11; case 6: return m21; case 7: return m31;
+                    case 8: return m02; case 9: return m12; case 10: return m22; case 11: return m32;
+                    case 12: return m03; case 13: return m13; case 14: return m23; case 15: return m33;
+                    default: throw new IndexOutOfRangeException("Invalid matrix index!");
+                }
+            }
+            set
+            {
+                switch (index)
+                {
+                    case 0: m00 = value; break; case 1: m10 = value; break; case 2: m20 = value; break; case 3: m30 = value; break;
+                    case 4: m01 = value; break; case 5: m11 = value; break; case 6: m21 = value; break; case 7: m31 = value; break;
+                    case 8: m02 = value; break; case 9: m12 = value; break; case 10: m22 = value; break; case 11: m32 = value; break;
+                    case 12: m03 = value; break; case 13: m13 = value; break; case 14: m23 = value; break; case 15: m33 = value; break;
+                    default: throw new IndexOutOfRangeException("Invalid matrix index!");
+                }
+            }
+        }
+
+        public static Matrix4x4 zero => new Matrix4x4();
+
+        public static Matrix4x4 identity => new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f };
+
+        public Vector4 GetColumn(int index)
+        {
+            switch (index)
+            {
+                case 0: return new Vector4(m00, m10, m20, m30);
+                case 1: return new Vector4(m01, m11, m21, m31);
+                case 2: return new Vector4(m02, m12, m22, m32);
+                case 3: return new Vector4(m03, m13, m23, m33);
+                default: throw new IndexOutOfRangeException("Invalid column index!");
+            }
+        }
+
+        public Vector4 GetRow(int index)
+        {
+            switch (index)
+            {
+                case 0: return new Vector4(m00, m01, m02, m03);
+                case 1: return new Vector4(m10, m11, m12, m13);
+                case 2: return new Vector4(m20, m21, m22, m23);
+                case 3: return new Vector4(m30, m31, m32, m33);
+                default: throw new IndexOutOfRangeException("Invalid row index!");
+            }
+        }
+
+        public void SetColumn(int index, Vector4 column)
+        {
+            this[0, index] = column.x; this[1, index] = column.y; this[2, index] = column.z; this[3, index] = column.w;
+        }
+
+        public void SetRow(int index, Vector4 row)
+        {
+            this[index, 0] = row.x; this[index, 1] = row.y; this[index, 2] = row.z; this[index, 3] = row.w;
+        }
+
+        public Vector3 GetPosition() => new Vector3(m03, m13, m23);
+
+        public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
+        {
+            Matrix4x4 r = new Matrix4x4();
+            for (int row = 0; row < 4; row++)
+                for (int col = 0; col < 4; col++)
+                    r[row, col] = a[row, 0] * b[0, col] + a[row, 1] * b[1, col] + a[row, 2] * b[2, col] + a[row, 3] * b[3, col];
+            return r;
+        }
+
+        public static Vector4 operator *(Matrix4x4 m, Vector4 v) => new Vector4(
+            m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w,
+            m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
+            m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
+            m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
+
+        public static bool operator ==(Matrix4x4 lhs, Matrix4x4 rhs) =>
+            lhs.GetColumn(0) == rhs.GetColumn(0) && lhs.GetColumn(1) == rhs.GetColumn(1) &&
+            lhs.GetColumn(2) == rhs.GetColumn(2) && lhs.GetColumn(3) == rhs.GetColumn(3);
+
+        public static bool operator !=(Matrix4x4 lhs, Matrix4x4 rhs) => !(lhs == rhs);
+
+        // Full projective transform of a point (divides by w).
+        public Vector3 MultiplyPoint(Vector3 p)
+        {
+            float x = m00 * p.x + m01 * p.y + m02 * p.z + m03;
+            float y = m10 * p.x + m11 * p.y + m12 * p.z + m13;
+            float z = m20 * p.x + m21 * p.y + m22 * p.z + m23;
+            float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
+            w = 1f / w;
+            return new Vector3(x * w, y * w, z * w);
+        }
+
+        // Affine transform of a point (ignores the bottom row).
+        public Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(
+            m00 * p.x + m01 * p.y + m02 * p.z + m03,
+            m10 * p.x + m11 * p.y + m12 * p.z + m13,
+            m20 * p.x + m21 * p.y + m22 * p.z + m23);
+
+        public Vector3 MultiplyVector(Vector3 v) => new Vector3(
+            m00 * v.x + m01 * v.y + m02 * v.z,
+            m10 * v.x + m11 * v.y + m12 * v.z,
+            m20 * v.x + m21 * v.y + m22 * v.z);
+
+        public Plane TransformPlane(Plane plane)
+        {
+            // Planes transform by the inverse transpose.
+            Matrix4x4 it = inverse;
+            Vector3 n = plane.normal;
+            float d = plane.distance;
+            float x = it.m00 * n.x + it.m10 * n.y + it.m20 * n.z + it.m30 * d;
+            float y = it.m01 * n.x + it.m11 * n.y + it.m21 * n.z + it.m31 * d;
+            float z = it.m02 * n.x + it.m12 * n.y + it.m22 * n.z + it.m32 * d;
+            float w = it.m03 * n.x + it.m13 * n.y + it.m23 * n.z + it.m33 * d;
+            return new Plane(new Vector3(x, y, z), w);
+        }
+
+        public static Matrix4x4 Translate(Vector3 v)
+        {
+            Matrix4x4 m = identity;
+            m.m03 = v.x; m.m13 = v.y; m.m23 = v.z;
+            return m;
+        }
+
+        public static Matrix4x4 Scale(Vector3 v)
+        {
+            Matrix4x4 m = new Matrix4x4();
+            m.m00 = v.x; m.m11 = v.y; m.m22 = v.z; m.m33 = 1f;
+            return m;
+        }
+
+        public static Matrix4x4 Rotate(Quaternion q)
+        {
+            float x = q.x, y = q.y, z = q.z, w = q.w;
+            Matrix4x4 m = new Matrix4x4();
+            m.m00 = 1f - 2f * (y * y + z * z); m.m01 = 2f * (x * y - z * w); m.m02 = 2f * (x * z + y * w);
+            m.m10 = 2f * (x * y + z * w); m.m11 = 1f - 2f * (x * x + z * z); m.m12 = 2f * (y * z - x * w);
+            m.m20 = 2f * (x * z - y * w); m.m21 = 2f * (y * z + x * w); m.m22 = 1f - 2f * (x * x + y * y);
+            m.m33 = 1f;
+            return m;
+        }
+
+        // Translation * Rotation * Scale.
+        public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
+        {
+            Matrix4x4 m = Rotate(q);
+            m.m00 *= s.x; m.m10 *= s.x; m.m20 *= s.x;
+            m.m01 *= s.y; m.m11 *= s.y; m.m21 *= s.y;
+            m.m02 *= s.z; m.m12 *= s.z; m.m22 *= s.z;
+            m.m03 = pos.x; m.m13 = pos.y; m.m23 = pos.z;
+            return m;
+        }
+
+        public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
+
+        public static bool Inverse3DAffine(Matrix4x4 input, ref Matrix4x4 result)
+        {
+            if (input.determinant == 0f) return false;
+            result = input.inverse;
+            return true;
+        }
+
+        public static Matrix4x4 Inverse(Matrix4x4 m) => m.inverse;
+        public static Matrix4x4 Transpose(Matrix4x4 m) => m.transpose;
+        public static float Determinant(Matrix4x4 m) => m.determinant;
+
+        public Matrix4x4 transpose
+        {
+            get
+            {
+                Matrix4x4 t = new Matrix4x4();
+                for (int r = 0; r < 4; r++)
+                    for (int c = 0; c < 4; c++)
+                        t[r, c] = this[c, r];
+                return t;
+            }
+        }
+
+        public float determinant
+        {
+            get
+            {
+                Cofactors(ToDoubles(), out double det);
+                return (float)det;
+            }
+        }
+
+        // General inverse by cofactors, in double precision; a singular matrix gives zero.
+        public Matrix4x4 inverse
+        {
+            get
+            {
+                double[] a = ToDoubles();
+                double[] c = Cofactors(a, out double det);
+                if (det == 0.0) return zero;
+                Matrix4x4 r = new Matrix4x4();
+                for (int i = 0; i < 16; i++) r[i] = (float)(c[i] / det);
+                return r;
+            }
+        }
+
+        private double[] ToDoubles()
+        {
+            double[] a = new double[16];
+            for (int i = 0; i < 16; i++) a[i] = this[i];
+            return a;
+        }
+
+        // Returns the adjugate (transposed cofactors) in the same index layout (row + column * 4), and the determinant.
+        private static double[] Cofactors(double[] m, out double det)
+        {
+            double A(int r, int c) => m[r + c * 4];
+            double[] adj = new double[16];
+            for (int r = 0; r < 4; r++)
+            {
+                for (int c = 0; c < 4; c++)
+                {
+                    // Minor without row r and column c.
+                    double[] s = new double[9];
+                    int k = 0;
+                    for (int rr = 0; rr < 4; rr++)
+                    {
+                        if (rr == r) continue;
+                        for (int cc = 0; cc < 4; cc++)
+                        {
+                            if (cc == c) continue;
+                            s[k++] = A(rr, cc);
+                        }
+                    }
+                    double minor = s[0] * (s[4] * s[8] - s[5] * s[7]) - s[1] * (s[3] * s[8] - s[5] * s[6]) + s[2] * (s[3] * s[7] - s[4] * s[6]);
+                    double cof = ((r + c) & 1) == 0 ? minor : -minor;
+                    adj[c + r * 4] = cof; // adjugate[c, r] = cofactor[r, c]
+                }
+            }
+            det = 0.0;
+            for (int c = 0; c < 4; c++) det += A(0, c) * adj[c + 0 * 4];
+            return adj;
+        }
+
+        public bool isIdentity => this == identity;
+
+        public Quaternion rotation
+        {
+            get
+            {
+                Vector3 c0 = new Vector3(m00, m10, m20).normalized;
+                Vector3 c1 = new Vector3(m01, m11, m21).normalized;
+                Vector3 c2 = new Vector3(m02, m12, m22).normalized;
+                if (Vector3.Dot(Vector3.Cross(c0, c1), c2) < 0f) c0 = -c0; // mirrored: flip one axis
+                return Quaternion.FromBasis(c0, c1, c2);
+            }
+        }
+
+        public Vector3 lossyScale
+        {
+            get
+            {
+                float sx = new Vector3(m00, m10, m20).magnitude;
+                float sy = new Vector3(m01, m11, m21).magnitude;
+                float sz = new Vector3(m02, m12, m22).magnitude;
+                if (determinant < 0f) sx = -sx;
+                return new Vector3(sx, sy, sz);
+            }
+        }
+
+        public bool ValidTRS()
+        {
+            Vector3 c0 = new Vector3(m00, m10, m20), c1 = new Vector3(m01, m11, m21), c2 = new Vector3(m02, m12, m22);
+            const float eps = 1e-4f;
+            return Math.Abs(m30) < eps && Math.Abs(m31) < eps && Math.Abs(m32) < eps && Math.Abs(m33 - 1f) < eps &&
+                   Math.Abs(Vector3.Dot(c0, c1)) < eps * Math.Max(1f, c0.magnitude * c1.magnitude) &&
+                   Math.Abs(Vector3.Dot(c0, c2)) < eps * Math.Max(1f, c0.magnitude * c2.magnitude) &&
+                   Math.Abs(Vector3.Dot(c1, c2)) < eps * Math.Max(1f, c1.magnitude * c2.magnitude);
+        }
+
+        // Right-handed (OpenGL-style) projections, clip z in [-1, 1], camera looking down -Z.
+        public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
+        {
+            float f = 1f / (float)Math.Tan(fov * Mathf.Deg2Rad * 0.5f);
+            Matrix4x4 m = new Matrix4x4();
+            m.m00 = f / aspect;
+            m.m11 = f;
+            m.m22 = (zFar + zNear) / (zNear - zFar);
+            m.m23 = 2f * zFar * zNear / (zNear - zFar);
+            m.m32 = -1f;
+            return m;
+        }
+
+        public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)
+        {
+            Matrix4x4 m = identity;
+            m.m00 = 2f / (right - left);
+            m.m11 = 2f / (top - bottom);
+            m.m22 = -2f / (zFar - zNear);
+            m.m03 = -(right + left) / (right - left);
+            m.m13 = -(top + bottom) / (top - bottom);
+            m.m23 = -(zFar + zNear) / (zFar - zNear);
+            return m;
+        }
+
+        public static Matrix4x4 Frustum(float left, float right, float bottom, float top, float zNear, float zFar)
+        {
+            Matrix4x4 m = new Matrix4x4();
+            m.m00 = 2f * zNear / (right - left);
+            m.m11 = 2f * zNear / (top - bottom);
+            m.m02 = (right + left) / (right - left);
+            m.m12 = (top + bottom) / (top - bottom);
+            m.m22 = -(zFar + zNear) / (zFar - zNear);
+            m.m23 = -2f * zFar * zNear / (zFar - zNear);
+            m.m32 = -1f;
+            return m;
+        }
+
+        // An object transform at 'from' whose +Z points at 'to' (not a view matrix).
+        public static Matrix4x4 LookAt(Vector3 from, Vector3 to, Vector3 up)
+        {
+            Quaternion q = Quaternion.LookRotation(to - from, up);
+            return TRS(from, q, Vector3.one);
+        }
+
+        public override bool Equals(object other) => other is Matrix4x4 m && Equals(m);
+
+        public bool Equals(Matrix4x4 other)
+        {
+            for (int i = 0; i < 16; i++) if (!this[i].Equals(other[i])) return false;
+            return true;
+        }
+
+        public override int GetHashCode() =>
+            GetColumn(0).GetHashCode() ^ (GetColumn(1).GetHashCode() << 2) ^ (GetColumn(2).GetHashCode() >> 2) ^ (GetColumn(3).GetHashCode() >> 1);
+
+        public override string ToString() => ToString(null, null);
+        public string ToString(string format) => ToString(format, null);
+
+        // Four rows, tab-separated, each ending in a newline.
+        public string ToString(string format, IFormatProvider formatProvider)
+        {
+            if (string.IsNullOrEmpty(format)) format = "F5";
+            if (formatProvider == null) formatProvider = CultureInfo.InvariantCulture.NumberFormat;
+            var sb = new System.Text.StringBuilder();
+            for (int r = 0; r < 4; r++)
+                sb.AppendFormat("{0}\t{1}\t{2}\t{3}\n", this[r, 0].ToString(format, formatProvider), this[r, 1].ToString(format, formatProvider),
+                    this[r, 2].ToString(format, formatProvider), this[r, 3].ToString(format, formatProvider));
+            return sb.ToString();
+        }
+    }
+}
