@@ -121,7 +121,7 @@ namespace EyeSim
             // Waiting one frame lets every other component's Start run before the import spawns
             // robots.
             yield return null;
-            ImportWrapper.ImportSim(path, showErrorPopups: false);
+            ImportWrapper.ImportSim(path, silent: true);
         }
 
         private void OnApplicationQuit()
@@ -150,9 +150,9 @@ namespace EyeSim
                 }
 
                 switch (RoBIOSCommandAPI.Interpret (controlMessage, out var commandToEnqueue)) {
-                    case RoBIOSCommandAPI.Outcome.AcknowledgeOnly:
+                    case RoBIOSCommandAPI.Outcome.Ignore:
                         break;
-                    case RoBIOSCommandAPI.Outcome.Enqueue:
+                    case RoBIOSCommandAPI.Outcome.Execute:
                         // Enqueue dereferences controlMessage.robot, so this outcome relies on the
                         // interpreter only returning it for messages that carry a robot.
                         controlMessage.robot.AddCommand (commandToEnqueue);
@@ -183,7 +183,7 @@ namespace EyeSim
                 Debug.Log($"[AppManager] CLI requested sim load: {simFile}");
                 // Each queued request triggers a full import, so two requests in one frame load
                 // both, the last one winning.
-                ImportWrapper.ImportSim(simFile, showErrorPopups: false);
+                ImportWrapper.ImportSim(simFile, silent: true);
             }
         }
 

@@ -6,7 +6,6 @@ using EyeSim.Interactions;
 using EyeSim.Utils;
 using SFB;
 using UnityEngine;
-using UnityEngine.Animations;
 using UnityEngine.EventSystems;
 
 namespace EyeSim

@@ -1,11 +1,7 @@
-using Cinemachine;
-using EyeSim.Communications;
 using EyeSim.Import;
-using EyeSim.Simulation.RegionsOfInterest;
 using EyeSim.Utils;
 using SFB;
 using UnityEngine;
-using EyeSim.Simulation.TimeWarp;
 
 namespace EyeSim
 {

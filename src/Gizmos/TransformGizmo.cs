@@ -290,7 +290,7 @@ namespace EyeSim.Gizmos
                 public override bool IsMouseOver => Geometry.Between(Input.mousePosition,
                     transformGizmo.gizmoCamera.WorldToScreenPoint(line.vertices[0]),
                     transformGizmo.gizmoCamera.WorldToScreenPoint(line.vertices[1]),
-                    epsilon: 2.0);
+                    threshold: 2.0);
 
                 public override void Grab()
                 {
@@ -333,7 +333,7 @@ namespace EyeSim.Gizmos
                 public override bool IsMouseOver => Geometry.Inside(Input.mousePosition,
                     transformGizmo.gizmoCamera.WorldToScreenPoint(quad.vertices[0]),
                     transformGizmo.gizmoCamera.WorldToScreenPoint(quad.vertices[2]),
-                    epsilon: 2.0);
+                    threshold: 2.0);
 
                 public override void Grab()
                 {

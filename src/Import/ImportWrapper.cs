@@ -228,12 +228,12 @@ namespace EyeSim.Import
                 string message = failureMessage != null
                     ? failureMessage + "\n\nAlso failed to load: " + nested
                     : typeLabel + " '" + openedFileName + "' loaded, but these files failed: " + nested;
-                ErrorDisplay.RaiseError(message, critical: true);
+                ErrorDisplay.RaiseError(message, displayLog: true);
                 return;
             }
 
             if (failureMessage != null)
-                ErrorDisplay.RaiseError(failureMessage, critical: true);
+                ErrorDisplay.RaiseError(failureMessage, displayLog: true);
             else
                 Singleton<Notifier>.Instance.Success(typeLabel + " successfully loaded: " + openedFileName);
         }

@@ -80,7 +80,7 @@ namespace EyeSim.ML
             {
                 // Random.Range with ints excludes the upper bound, so every index from 0 to Count
                 // - 1 can be chosen.
-                Transform spawnPoint = spawnPoints[Random.Range(0, spawnPoints.Count)];
+                Transform spawnPoint = spawnPoints[UnityEngine.Random.Range(0, spawnPoints.Count)];
                 transform.position = spawnPoint.position;
                 transform.rotation = spawnPoint.rotation;
                 Debug.Log($"Teleported to spawn point: {spawnPoint.name}");

@@ -426,22 +426,22 @@ namespace EyeSim.ML
 
         void OnDrawGizmos()
         {
-            Gizmos.color = rightLineDetected ? Color.green : Color.red;
-            Gizmos.DrawSphere(transform.position + Vector3.up * 0.3f, 0.05f);
+            UnityEngine.Gizmos.color = rightLineDetected ? Color.green : Color.red;
+            UnityEngine.Gizmos.DrawSphere(transform.position + Vector3.up * 0.3f, 0.05f);
 
-            Gizmos.color = leftLineDetected ? Color.cyan : Color.grey;
-            Gizmos.DrawSphere(transform.position + Vector3.up * 0.45f, 0.04f);
+            UnityEngine.Gizmos.color = leftLineDetected ? Color.cyan : Color.grey;
+            UnityEngine.Gizmos.DrawSphere(transform.position + Vector3.up * 0.45f, 0.04f);
 
             if (rightLineDetected)
             {
-                Gizmos.color = Color.yellow;
-                Gizmos.DrawRay(transform.position + Vector3.up * 0.3f,
+                UnityEngine.Gizmos.color = Color.yellow;
+                UnityEngine.Gizmos.DrawRay(transform.position + Vector3.up * 0.3f,
                                transform.right * rightLineCenter * 0.3f);
             }
             if (leftLineDetected)
             {
-                Gizmos.color = Color.cyan;
-                Gizmos.DrawRay(transform.position + Vector3.up * 0.45f,
+                UnityEngine.Gizmos.color = Color.cyan;
+                UnityEngine.Gizmos.DrawRay(transform.position + Vector3.up * 0.45f,
                                transform.right * leftLineCenter * 0.2f);
             }
         }

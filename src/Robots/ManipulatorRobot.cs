@@ -1,5 +1,4 @@
 using EyeSim.Networking;
-using EyeSim.Simulation;
 using EyeSim.Utils;
 using UnityEngine;
 

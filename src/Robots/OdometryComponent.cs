@@ -1,5 +1,4 @@
 using UnityEngine;
-using EyeSim.Simulation;
 using EyeSim.Utils.Extensions;
 
 namespace EyeSim.Robots
