@@ -1014,7 +1014,7 @@ public class LCDCanvasTest : MonoBehaviour
             var btn = menuButtons[i];
             if (btn == null) continue;
 
-            var btnLabel = btn.GetComponentInChildren<TextMeshProUGUI>();
+            var btnLabel = btn.GetComponentInChildren<TextMeshProUGUI>(true);
             if (btnLabel != null)
             {
                 btnLabel.text = labels[i];
@@ -1047,7 +1047,7 @@ public class LCDCanvasTest : MonoBehaviour
         var btn = menuButtons[idx];
         if (btn == null) return;
 
-        var btnLabel = btn.GetComponentInChildren<TextMeshProUGUI>();
+        var btnLabel = btn.GetComponentInChildren<TextMeshProUGUI>(true);
         if (btnLabel != null)
         {
             btnLabel.text = label ?? "";

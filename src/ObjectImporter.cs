@@ -168,6 +168,7 @@ namespace EyeSim
                     if (Parse.TryScaledVector3(arguments.Values.Slice(2, 5), out var centreOfMass))
                     {
                         rb.centerOfMass = centreOfMass;
+                        obj.centreOfMass = centreOfMass;
                         Logger.Verbose($"Setting object centre of mass to {centreOfMass.ToString()}");
                     }
                     else

@@ -147,7 +147,7 @@ namespace EyeSim
         public bool TryCreateRobotByName(string name, out Robot robot)
         {
             // Locate robot model in prefab list
-            var prefab = robotPrefabs.Find(x => x != null && string.Equals(x.gameObject.name, name, StringComparison.CurrentCultureIgnoreCase));
+            var prefab = robotPrefabs.FindLast(x => x != null && string.Equals(x.gameObject.name, name, StringComparison.CurrentCultureIgnoreCase));
 
             if (prefab == null)
             {
@@ -164,7 +164,7 @@ namespace EyeSim
             // An exact name match, ignoring case, is tried first. Failing that, any
             // space-separated word of a prefab name may match, and the first such prefab in list
             // order wins.
-            var prefab = inanimateObjectPrefabs.Find(x => x != null && string.Equals(x.gameObject.name, name, StringComparison.CurrentCultureIgnoreCase));
+            var prefab = inanimateObjectPrefabs.FindLast(x => x != null && string.Equals(x.gameObject.name, name, StringComparison.CurrentCultureIgnoreCase));
             if (prefab == null)
             {
                 prefab = inanimateObjectPrefabs.Find(x => x != null && x.gameObject.name.Split(' ').Any(word => string.Equals(word, name, StringComparison.CurrentCultureIgnoreCase)));

@@ -56,7 +56,7 @@ namespace EyeSim
         protected List<PhysicsContainer> physics;
         private List<MaterialContainer> materials;
 
-        [SerializeField] Vector3 centreOfMass;
+        [SerializeField] internal Vector3 centreOfMass;
 
         /// <summary>
         /// Counts trigger enters per collider, so a collider touching several child triggers stays

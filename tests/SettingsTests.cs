@@ -25,6 +25,9 @@ namespace Tests
             Settings.ClearCached();
             Settings.Save();
             Assert.False(PlayerPrefs.HasKey("terminal/c/loc"));
+
+            Settings.PythonPath = before;
+            Settings.Save();
         }
 
         [Fact]

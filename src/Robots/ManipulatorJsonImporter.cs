@@ -17,9 +17,11 @@ namespace EyeSim.Robots
         public Robot LoadManipulatorDriveRobot(RobiFileDTO robiFileDto)
         {
             GameObject robotObj = new GameObject(robiFileDto.Name);
+            robotObj.transform.SetParent(ObjectManager.Instance.ObjectPrefabContainer);
             robotObj.transform.position = Vector3.zero;
 
             ManipulatorRobot robotAttributes = robotObj.AddComponent<ManipulatorRobot>();
+            robotAttributes.name = robiFileDto.Name;
 
             // Attach a RadioController to deal with setup command from location server
             robotObj.AddComponent<RadioController>();

@@ -745,6 +745,7 @@ namespace EyeSim.Robots
                 robotGameObject.transform.SetParent(Singleton<ObjectManager>.Instance.ObjectPrefabContainer);
 
                 ManipulatorRobot robot = robotGameObject.AddComponent<ManipulatorRobot>();
+                robot.name = robotName;
                 robotGameObject.AddComponent<RadioController>();
 
                 GameObject spherePrefab = Resources.Load<GameObject>("SphereJoint");

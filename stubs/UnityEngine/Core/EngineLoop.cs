@@ -44,6 +44,8 @@ namespace UnityEngine
             StartPending();
             CallAll("Update");
             Coroutines.RunPhase(CoroutinePhase.Update);
+            // Behaviours made during Update start before LateUpdate and rendering, as the engine's delayed start.
+            StartPending();
             CallAll("LateUpdate");
             CheckScreenSize();
             try { Camera.RenderAll(); }

@@ -1,0 +1,2 @@
+# A robot program that fails before it connects.
+raise SystemExit(3)
