@@ -3,8 +3,6 @@ namespace Unity.MLAgents.Actuators
 {
     public readonly struct ActionBuffers
     {
-        public static ActionBuffers Empty = new ActionBuffers(ActionSegment<float>.Empty, ActionSegment<int>.Empty);
-
         public ActionSegment<float> ContinuousActions { get; }
         public ActionSegment<int> DiscreteActions { get; }
 

@@ -27,9 +27,6 @@ namespace Unity.MLAgents
 
         private RunState run = new RunState();
 
-        public int StepCount => run.stepCount;
-        public int CompletedEpisodes => run.completedEpisodes;
-
         protected virtual void OnEnable() => LazyInitialize();
 
         protected virtual void OnDisable() { }
@@ -61,14 +58,6 @@ namespace Unity.MLAgents
             run.reward += increment;
             run.cumulativeReward += increment;
         }
-
-        public void SetReward(float reward)
-        {
-            run.cumulativeReward += reward - run.reward;
-            run.reward = reward;
-        }
-
-        public float GetCumulativeReward() => run.cumulativeReward;
 
         public void RequestDecision()
         {

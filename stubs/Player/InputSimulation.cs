@@ -79,17 +79,6 @@ namespace StandIn
             PressMouseButton(button);
         }
 
-        /// <summary>Releases everything.</summary>
-        public static void Reset()
-        {
-            lock (gate)
-            {
-                keys.Clear();
-                Array.Clear(buttons, 0, buttons.Length);
-                scrollFrame = deltaFrame = -1;
-            }
-        }
-
         internal static ButtonState KeyState(Key key) { lock (gate) return keys.TryGetValue(key, out var s) ? s : default; }
         internal static ButtonState MouseButtonState(int b) { lock (gate) return b >= 0 && b < buttons.Length ? buttons[b] : default; }
         internal static Vector2 ScrollDelta { get { lock (gate) return scrollFrame == Time.frameCount ? scroll : Vector2.zero; } }

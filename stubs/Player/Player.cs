@@ -145,11 +145,5 @@ namespace StandIn
             Start();
             for (int i = 0; i < frames; i++) EngineLoop.Frame(deltaTime);
         }
-
-        /// <summary>Stops Run after the current frame, as Ctrl+C does.</summary>
-        public static void Stop() => stopRequested = true;
-
-        /// <summary>OnApplicationQuit, PlayerPrefs.Save and destruction of every object, as at the end of Run.</summary>
-        public static void Shutdown() => EngineLoop.Shutdown();
     }
 }

@@ -19,9 +19,6 @@ namespace SFB
         public static void OpenFilePanelAsync(string title, string directory, string extension, bool multiselect, Action<string[]> cb) =>
             cb?.Invoke(OpenFilePanel(title, directory, extension, multiselect));
 
-        public static void OpenFilePanelAsync(string title, string directory, ExtensionFilter[] extensions, bool multiselect, Action<string[]> cb) =>
-            cb?.Invoke(OpenFilePanel(title, directory, extensions, multiselect));
-
         public static string[] OpenFolderPanel(string title, string directory, bool multiselect)
         {
             string path = Ask("Open folder", title, directory, null);
@@ -31,17 +28,8 @@ namespace SFB
         public static void OpenFolderPanelAsync(string title, string directory, bool multiselect, Action<string[]> cb) =>
             cb?.Invoke(OpenFolderPanel(title, directory, multiselect));
 
-        public static string SaveFilePanel(string title, string directory, string defaultName, string extension) =>
-            SaveFilePanel(title, directory, defaultName, Filters(extension));
-
         public static string SaveFilePanel(string title, string directory, string defaultName, ExtensionFilter[] extensions) =>
             Ask("Save file", title, directory, extensions, defaultName);
-
-        public static void SaveFilePanelAsync(string title, string directory, string defaultName, string extension, Action<string> cb) =>
-            cb?.Invoke(SaveFilePanel(title, directory, defaultName, extension));
-
-        public static void SaveFilePanelAsync(string title, string directory, string defaultName, ExtensionFilter[] extensions, Action<string> cb) =>
-            cb?.Invoke(SaveFilePanel(title, directory, defaultName, extensions));
 
         private static ExtensionFilter[] Filters(string extension) =>
             string.IsNullOrEmpty(extension) ? null : new[] { new ExtensionFilter("", extension) };

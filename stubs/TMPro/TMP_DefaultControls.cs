@@ -10,12 +10,7 @@ namespace TMPro
         public struct Resources
         {
             public Sprite standard;
-            public Sprite background;
             public Sprite inputField;
-            public Sprite knob;
-            public Sprite checkmark;
-            public Sprite dropdown;
-            public Sprite mask;
         }
 
         private static readonly Vector2 ThickSize = new Vector2(160f, 30f);

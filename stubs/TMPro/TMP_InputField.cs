@@ -20,7 +20,6 @@ namespace TMPro
         [SerializeField] protected string m_Text = "";
         [SerializeField] private int m_CharacterLimit;
         [SerializeField] protected float m_GlobalPointSize = 14f;
-        [SerializeField] private bool m_ReadOnly;
         [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
         [SerializeField] private SubmitEvent m_OnSubmit = new SubmitEvent();
         [SerializeField] private SelectionEvent m_OnSelect = new SelectionEvent();
@@ -34,13 +33,9 @@ namespace TMPro
         public RectTransform textViewport { get => m_TextViewport; set => m_TextViewport = value; }
         public TMP_Text textComponent { get => m_TextComponent; set { m_TextComponent = value; UpdateLabel(); } }
         public Graphic placeholder { get => m_Placeholder; set { m_Placeholder = value; UpdateLabel(); } }
-        public bool readOnly { get => m_ReadOnly; set => m_ReadOnly = value; }
         public int characterLimit { get => m_CharacterLimit; set => m_CharacterLimit = Math.Max(0, value); }
 
         public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
-        public SubmitEvent onSubmit { get => m_OnSubmit; set => m_OnSubmit = value; }
-        public SelectionEvent onSelect { get => m_OnSelect; set => m_OnSelect = value; }
-        public SelectionEvent onDeselect { get => m_OnDeselect; set => m_OnDeselect = value; }
         public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
         public bool isFocused => focused;

@@ -27,8 +27,6 @@ namespace UnityEngine.EventSystems
 
         public GameObject currentSelectedGameObject => selected;
 
-        public bool alreadySelecting => selecting;
-
         protected override void OnEnable()
         {
             if (s_Current == null) s_Current = this;
@@ -69,9 +67,6 @@ namespace UnityEngine.EventSystems
         {
             raycastResults.Clear();
         }
-
-        public bool IsPointerOverGameObject() => false;
-        public bool IsPointerOverGameObject(int pointerId) => false;
 
         // The enabled components of the object that implement T.
         private static List<T> Handlers<T>(GameObject go) where T : class

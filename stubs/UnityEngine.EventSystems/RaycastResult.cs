@@ -7,12 +7,5 @@ namespace UnityEngine.EventSystems
 
         public GameObject gameObject { get => m_GameObject; set => m_GameObject = value; }
         public BaseRaycaster module;
-        public float distance;
-        public Vector3 worldPosition;
-        public Vector2 screenPosition;
-
-        public bool isValid => module != null && gameObject != null;
-
-        public void Clear() => this = default;
     }
 }

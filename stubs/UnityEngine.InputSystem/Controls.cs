@@ -17,7 +17,6 @@ namespace UnityEngine.InputSystem
         }
         public string name { get; internal set; }
         public string displayName { get; internal set; }
-        public string shortDisplayName => displayName;
         public InputDevice device { get; internal set; }
         public string path => device == null || device == this ? "/" + name : "/" + device.name + "/" + name;
         public abstract object ReadValueAsObject();
@@ -26,21 +25,15 @@ namespace UnityEngine.InputSystem
 
     public abstract class InputControl<TValue> : InputControl where TValue : struct
     {
-        protected InputControl() { }
         internal InputControl(string name, string displayName, InputDevice device) : base(name, displayName, device) { }
         public abstract TValue ReadValue();
-        public TValue value => ReadValue();
         public override object ReadValueAsObject() => ReadValue();
     }
 
     public class InputDevice : InputControl
     {
         protected InputDevice() { }
-        public bool enabled => true;
-        public bool added => true;
-        public int deviceId => GetHashCode();
         public override object ReadValueAsObject() => null;
-        public void MakeCurrent() { }
     }
 
     public class Pointer : InputDevice
@@ -85,7 +78,6 @@ namespace UnityEngine.InputSystem
         public ButtonControl middleButton { get; }
         public ButtonControl backButton { get; }
         public ButtonControl forwardButton { get; }
-        public void WarpCursorPosition(Vector2 position) => InputSimulation.SetMousePosition(position);
     }
 }
 
@@ -104,8 +96,6 @@ namespace UnityEngine.InputSystem.Controls
         internal virtual InputSimulation.ButtonState State => default;
         public bool isPressed => State.IsPressed;
         public bool wasPressedThisFrame => State.WasPressed;
-        public bool wasReleasedThisFrame => State.WasReleased;
-        public float pressPoint => 0.5f;
         public override float ReadValue() => isPressed ? 1f : 0f;
     }
 
@@ -113,7 +103,6 @@ namespace UnityEngine.InputSystem.Controls
     {
         internal KeyControl(Key key, Keyboard keyboard) : base(Keyboard.controlNames[(int)key], Keyboard.displayNames[(int)key], keyboard) { keyCode = key; }
         public Key keyCode { get; }
-        public int scanCode => (int)keyCode;
         internal override InputSimulation.ButtonState State => InputSimulation.KeyState(keyCode);
     }
 

@@ -13,13 +13,8 @@ namespace UnityEngine.InputSystem
         public Guid id { get; }
         public InputActionMap actionMap { get; internal set; }
         public bool enabled { get; private set; }
-        public bool triggered => false;
         public void Enable() => enabled = true;
-        public void Disable() => enabled = false;
-        public TValue ReadValue<TValue>() where TValue : struct => default;
         public bool IsPressed() => false;
-        public bool WasPressedThisFrame() => false;
-        public bool WasReleasedThisFrame() => false;
         public override string ToString() => name;
     }
 
@@ -31,7 +26,6 @@ namespace UnityEngine.InputSystem
         public string name { get; }
         public Guid id { get; }
         public InputActionAsset asset { get; internal set; }
-        public IReadOnlyList<InputAction> actions => list;
         public bool enabled { get; private set; }
         public InputAction AddAction(string name)
         {
@@ -47,13 +41,11 @@ namespace UnityEngine.InputSystem
             return null;
         }
         public void Enable() { enabled = true; foreach (var a in list) a.Enable(); }
-        public void Disable() { enabled = false; foreach (var a in list) a.Disable(); }
     }
 
     public class InputActionAsset : ScriptableObject
     {
         readonly List<InputActionMap> maps = new List<InputActionMap>();
-        public IReadOnlyList<InputActionMap> actionMaps => maps;
         public bool enabled { get; private set; }
         public InputActionMap AddActionMap(string name)
         {
@@ -86,8 +78,6 @@ namespace UnityEngine.InputSystem
             if (throwIfNotFound) throw new ArgumentException($"No action '{actionNameOrId}'");
             return null;
         }
-        public InputAction this[string actionNameOrId] => FindAction(actionNameOrId, true);
         public void Enable() { enabled = true; foreach (var m in maps) m.Enable(); }
-        public void Disable() { enabled = false; foreach (var m in maps) m.Disable(); }
     }
 }

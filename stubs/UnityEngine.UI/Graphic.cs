@@ -8,31 +8,11 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : UIBehaviour
     {
-        private static Material s_DefaultUI;
-
-        [SerializeField] protected Material m_Material;
         [SerializeField] private Color m_Color = Color.white;
         [SerializeField] private bool m_RaycastTarget = true;
 
         public virtual Color color { get => m_Color; set => m_Color = value; }
         public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
-
-        public static Material defaultGraphicMaterial
-        {
-            get
-            {
-                if (s_DefaultUI == null) s_DefaultUI = new Material(Shader.Find("UI/Default"));
-                return s_DefaultUI;
-            }
-        }
-
-        public virtual Material defaultMaterial => defaultGraphicMaterial;
-
-        public virtual Material material
-        {
-            get => m_Material != null ? m_Material : defaultMaterial;
-            set => m_Material = value;
-        }
 
         public RectTransform rectTransform => transform as RectTransform;
 
@@ -42,8 +22,5 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        [SerializeField] private bool m_Maskable = true;
-
-        public bool maskable { get => m_Maskable; set => m_Maskable = value; }
     }
 }

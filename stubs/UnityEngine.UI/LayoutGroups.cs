@@ -1,5 +1,5 @@
 // Stand-in for the engine's layout groups (UnityEngine.UI): LayoutGroup, HorizontalOrVerticalLayoutGroup,
-// HorizontalLayoutGroup, VerticalLayoutGroup and GridLayoutGroup. Settings only: there is no layout pass.
+// HorizontalLayoutGroup and VerticalLayoutGroup. Settings only: there is no layout pass.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -22,40 +22,15 @@ namespace UnityEngine.UI
         [SerializeField] protected bool m_ChildForceExpandHeight = true;
         [SerializeField] protected bool m_ChildControlWidth = true;
         [SerializeField] protected bool m_ChildControlHeight = true;
-        [SerializeField] protected bool m_ChildScaleWidth;
-        [SerializeField] protected bool m_ChildScaleHeight;
 
         public float spacing { get => m_Spacing; set => m_Spacing = value; }
         public bool childForceExpandWidth { get => m_ChildForceExpandWidth; set => m_ChildForceExpandWidth = value; }
         public bool childForceExpandHeight { get => m_ChildForceExpandHeight; set => m_ChildForceExpandHeight = value; }
         public bool childControlWidth { get => m_ChildControlWidth; set => m_ChildControlWidth = value; }
         public bool childControlHeight { get => m_ChildControlHeight; set => m_ChildControlHeight = value; }
-        public bool childScaleWidth { get => m_ChildScaleWidth; set => m_ChildScaleWidth = value; }
-        public bool childScaleHeight { get => m_ChildScaleHeight; set => m_ChildScaleHeight = value; }
     }
 
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-
-    public class GridLayoutGroup : LayoutGroup
-    {
-        public enum Corner { UpperLeft, UpperRight, LowerLeft, LowerRight }
-        public enum Axis { Horizontal, Vertical }
-        public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
-
-        [SerializeField] protected Corner m_StartCorner = Corner.UpperLeft;
-        [SerializeField] protected Axis m_StartAxis = Axis.Horizontal;
-        [SerializeField] protected Vector2 m_CellSize = new Vector2(100f, 100f);
-        [SerializeField] protected Vector2 m_Spacing = Vector2.zero;
-        [SerializeField] protected Constraint m_Constraint = Constraint.Flexible;
-        [SerializeField] protected int m_ConstraintCount = 2;
-
-        public Corner startCorner { get => m_StartCorner; set => m_StartCorner = value; }
-        public Axis startAxis { get => m_StartAxis; set => m_StartAxis = value; }
-        public Vector2 cellSize { get => m_CellSize; set => m_CellSize = value; }
-        public Vector2 spacing { get => m_Spacing; set => m_Spacing = value; }
-        public Constraint constraint { get => m_Constraint; set => m_Constraint = value; }
-        public int constraintCount { get => m_ConstraintCount; set => m_ConstraintCount = Mathf.Max(1, value); }
-    }
 }

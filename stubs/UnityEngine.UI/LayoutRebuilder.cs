@@ -4,7 +4,5 @@ namespace UnityEngine.UI
     public class LayoutRebuilder
     {
         public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
-
-        public static void MarkLayoutForRebuild(RectTransform rect) { }
     }
 }

@@ -8,17 +8,11 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler,
         ISelectHandler, IDeselectHandler
     {
-        public enum Transition { None, ColorTint, SpriteSwap, Animation }
-
         [SerializeField] private bool m_Interactable = true;
         [SerializeField] private Graphic m_TargetGraphic;
-        [SerializeField] private Transition m_Transition = Transition.ColorTint;
-        [SerializeField] private ColorBlock m_Colors = ColorBlock.defaultColorBlock;
 
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
         public Graphic targetGraphic { get => m_TargetGraphic; set => m_TargetGraphic = value; }
-        public Transition transition { get => m_Transition; set => m_Transition = value; }
-        public ColorBlock colors { get => m_Colors; set => m_Colors = value; }
 
         // Interactable unless a CanvasGroup up the hierarchy forbids it (up to one that ignores its parents).
         public virtual bool IsInteractable()
@@ -32,13 +26,6 @@ namespace UnityEngine.UI
                 if (group.ignoreParentGroups) break;
             }
             return true;
-        }
-
-        public virtual void Select()
-        {
-            var es = EventSystem.current;
-            if (es == null || es.alreadySelecting) return;
-            es.SetSelectedGameObject(gameObject);
         }
 
         public virtual void OnPointerDown(PointerEventData eventData)

@@ -40,12 +40,6 @@ namespace UnityEngine.UI
             set { if (m_MaxValue == value) return; m_MaxValue = value; Set(m_Value, true); UpdateVisuals(); }
         }
 
-        public bool wholeNumbers
-        {
-            get => m_WholeNumbers;
-            set { if (m_WholeNumbers == value) return; m_WholeNumbers = value; Set(m_Value, true); UpdateVisuals(); }
-        }
-
         public virtual float value
         {
             get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value;

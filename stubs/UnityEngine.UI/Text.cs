@@ -4,11 +4,9 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         [SerializeField] private string m_Text = "";
-        [SerializeField] private int m_FontSize = 14;
         [SerializeField] private TextAnchor m_Alignment = TextAnchor.UpperLeft;
 
         public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
-        public int fontSize { get => m_FontSize; set => m_FontSize = value; }
         public TextAnchor alignment { get => m_Alignment; set => m_Alignment = value; }
     }
 }

@@ -23,21 +23,6 @@ namespace UnityEngine.UI
 
         public void SetIsOnWithoutNotify(bool value) => Set(value, false);
 
-        public ToggleGroup group
-        {
-            get => m_Group;
-            set
-            {
-                if (m_Group != null) m_Group.UnregisterToggle(this);
-                m_Group = value;
-                if (m_Group != null && IsActive())
-                {
-                    m_Group.RegisterToggle(this);
-                    if (m_IsOn) m_Group.NotifyToggleOn(this);
-                }
-            }
-        }
-
         protected override void OnEnable()
         {
             if (m_Group != null)

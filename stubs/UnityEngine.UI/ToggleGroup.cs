@@ -33,19 +33,5 @@ namespace UnityEngine.UI
         }
 
         public bool AnyTogglesOn() => toggles.Any(t => t != null && t.isOn);
-
-        public IEnumerable<Toggle> ActiveToggles() => toggles.Where(t => t != null && t.isOn);
-
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            bool old = m_AllowSwitchOff;
-            m_AllowSwitchOff = true;
-            foreach (var t in toggles.ToArray())
-            {
-                if (sendCallback) t.isOn = false;
-                else t.SetIsOnWithoutNotify(false);
-            }
-            m_AllowSwitchOff = old;
-        }
     }
 }

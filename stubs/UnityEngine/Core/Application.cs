@@ -13,8 +13,6 @@ namespace UnityEngine
 
     public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
 
-    public enum SystemLanguage { English = 10, Unknown = 42 }
-
     public static class Application
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -23,7 +21,6 @@ namespace UnityEngine
         public static event LogCallback logMessageReceivedThreaded;
         public static event Action quitting;
         public static event Func<bool> wantsToQuit;
-        public static event Action<bool> focusChanged;
 
         static string persistentPath;
         internal static volatile bool quitRequested;
@@ -32,24 +29,9 @@ namespace UnityEngine
         public static RuntimePlatform platform =>
             RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? RuntimePlatform.WindowsPlayer :
             RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
-        public static bool isEditor => false;
-        public static bool isMobilePlatform => false;
-        public static bool isConsolePlatform => false;
-        public static bool isPlaying => true;
-        public static bool isFocused => true;
-        public static bool isBatchMode => true;
-        public static bool runInBackground { get; set; } = true;
         public static int targetFrameRate { get; set; } = -1;
-        public static string version { get; set; } = "1.0";
-        public static string productName { get; set; } = "RobotSimulator";
-        public static string companyName { get; set; } = "EyeSim";
-        public static string identifier => companyName + "." + productName;
-        public static string unityVersion => "6000.0.0f1";
-        public static SystemLanguage systemLanguage => SystemLanguage.English;
 
-        public static string dataPath => AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-        public static string temporaryCachePath => Path.GetTempPath();
         public static string persistentDataPath
         {
             get
@@ -71,7 +53,6 @@ namespace UnityEngine
             Application.exitCode = exitCode;
             quitRequested = true;
         }
-        public static void OpenURL(string url) { }
 
         internal static bool AskWantsToQuit()
         {
@@ -81,7 +62,6 @@ namespace UnityEngine
             return true;
         }
         internal static void RaiseQuitting() => quitting?.Invoke();
-        internal static void RaiseFocus(bool f) => focusChanged?.Invoke(f);
 
         // The thread that runs the scripts (set by the player); -1 until then, when any thread counts as main.
         internal static int mainThreadId = -1;

@@ -1,5 +1,5 @@
 // Stand-in for the engine's coroutines and yield instructions (UnityEngine): Coroutine, WaitForSeconds,
-// WaitForSecondsRealtime, WaitForFixedUpdate, WaitForEndOfFrame, WaitUntil, WaitWhile, CustomYieldInstruction.
+// WaitForSecondsRealtime, WaitForFixedUpdate, WaitForEndOfFrame, WaitUntil, CustomYieldInstruction.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -36,36 +36,11 @@ namespace UnityEngine
         public virtual void Reset() { }
     }
 
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        double until = -1;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (until < 0) until = Time.realtimeSinceStartupAsDouble + waitTime;
-                if (Time.realtimeSinceStartupAsDouble < until) return true;
-                until = -1;
-                return false;
-            }
-        }
-        public override void Reset() { until = -1; }
-    }
-
     public sealed class WaitUntil : CustomYieldInstruction
     {
         readonly Func<bool> predicate;
         public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
         public override bool keepWaiting => !predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
     }
 
     internal enum CoroutinePhase { Fixed, Update, EndOfFrame }
@@ -148,10 +123,6 @@ namespace UnityEngine
         {
             if (co != null && co.owner == mb) co.done = true;
         }
-        internal static void Stop(MonoBehaviour mb, IEnumerator routine)
-        {
-            foreach (var co in running) if (co.owner == (object)mb && co.routine == routine) co.done = true;
-        }
         internal static void StopAll(MonoBehaviour mb)
         {
             foreach (var co in running) if (co.owner == (object)mb) co.done = true;
@@ -163,12 +134,6 @@ namespace UnityEngine
         }
 
         // ---- Invoke ----
-        internal static void Invoke(MonoBehaviour mb, string method, float time, float repeat)
-            => invokes.Add(new Invocation { owner = mb, method = method, due = Time.timeAsDouble + time, repeat = repeat });
-        internal static void CancelInvoke(MonoBehaviour mb, string method)
-            => invokes.RemoveAll(i => i.owner == (object)mb && (method == null || i.method == method));
-        internal static bool IsInvoking(MonoBehaviour mb, string method)
-            => invokes.Exists(i => i.owner == (object)mb && (method == null || i.method == method));
 
         static void RunInvokes()
         {

@@ -1,4 +1,4 @@
-// Stand-in for small engine enums (UnityEngine): HideFlags, PrimitiveType, SendMessageOptions.
+// Stand-in for small engine enums (UnityEngine): HideFlags and PrimitiveType.
 using System;
 
 namespace UnityEngine
@@ -11,6 +11,4 @@ namespace UnityEngine
     }
 
     public enum PrimitiveType { Sphere = 0, Capsule = 1, Cylinder = 2, Cube = 3, Plane = 4, Quad = 5 }
-
-    public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
 }

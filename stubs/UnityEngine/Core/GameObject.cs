@@ -33,7 +33,6 @@ namespace UnityEngine
         }
 
         public Transform transform => transformComponent;
-        public GameObject gameObject => this;
         public bool activeSelf => selfActive;
         public bool activeInHierarchy
         {
@@ -71,20 +70,9 @@ namespace UnityEngine
                 if (!c.destroyed && type.IsInstanceOfType(c)) return c;
             return null;
         }
-        public Component GetComponent(string type)
-        {
-            foreach (var c in components)
-                if (!c.destroyed && c.GetType().Name == type) return c;
-            return null;
-        }
         public bool TryGetComponent<T>(out T component)
         {
             component = GetComponent<T>();
-            return component != null;
-        }
-        public bool TryGetComponent(Type type, out Component component)
-        {
-            component = GetComponent(type);
             return component != null;
         }
 
@@ -93,12 +81,6 @@ namespace UnityEngine
         {
             results.Clear();
             foreach (var c in components) if (!c.destroyed && c is T t) results.Add(t);
-        }
-        public Component[] GetComponents(Type type)
-        {
-            var l = new List<Component>();
-            foreach (var c in components) if (!c.destroyed && type.IsInstanceOfType(c)) l.Add(c);
-            return l.ToArray();
         }
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
@@ -116,7 +98,6 @@ namespace UnityEngine
         }
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) { var l = new List<T>(); GetComponentsInChildren(includeInactive, l); return l.ToArray(); }
-        public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
         {
             results.Clear();
@@ -133,7 +114,6 @@ namespace UnityEngine
 
         public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
         public T GetComponentInParent<T>(bool includeInactive) => (T)(object)GetComponentInParent(typeof(T), includeInactive);
-        public Component GetComponentInParent(Type type) => GetComponentInParent(type, false);
         public Component GetComponentInParent(Type type, bool includeInactive)
         {
             for (var t = transformComponent; t != null; t = t.parentTransform)
@@ -144,58 +124,8 @@ namespace UnityEngine
             }
             return null;
         }
-        public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            var l = new List<T>();
-            for (var t = transformComponent; t != null; t = t.parentTransform)
-            {
-                if (!includeInactive && !t.gameObject.activeInHierarchy && !isAsset) continue;
-                foreach (var c in t.gameObject.components) if (!c.destroyed && c is T x) l.Add(x);
-            }
-            return l.ToArray();
-        }
-
-        public void SendMessage(string methodName) => MessageDispatch.Send(this, methodName);
-        public void SendMessage(string methodName, object value) => MessageDispatch.Send(this, methodName, value);
 
         // ---- statics ----
-        public static GameObject Find(string name)
-        {
-            if (string.IsNullOrEmpty(name)) return null;
-            if (name.Contains('/'))
-            {
-                string path = name.TrimStart('/');
-                int slash = path.IndexOf('/');
-                string rootName = slash < 0 ? path : path.Substring(0, slash);
-                foreach (var go in SceneObjects.All)
-                    if (go.transform.parent == null && go.name == rootName && go.activeInHierarchy)
-                    {
-                        if (slash < 0) return go;
-                        var t = go.transform.Find(path.Substring(slash + 1));
-                        if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-                    }
-                return null;
-            }
-            foreach (var go in SceneObjects.All)
-                if (go.name == name && go.activeInHierarchy) return go;
-            return null;
-        }
-
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (var go in SceneObjects.All)
-                if (go.tagName == tag && go.activeInHierarchy) return go;
-            return null;
-        }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var l = new List<GameObject>();
-            foreach (var go in SceneObjects.All)
-                if (go.tagName == tag && go.activeInHierarchy) l.Add(go);
-            return l.ToArray();
-        }
 
         public static GameObject CreatePrimitive(PrimitiveType type)
         {

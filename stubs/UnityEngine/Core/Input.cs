@@ -72,43 +72,9 @@ namespace UnityEngine
             if (key >= KeyCode.Mouse0 && key <= KeyCode.Mouse6) return InputSimulation.MouseButtonState(key - KeyCode.Mouse0);
             return map.TryGetValue(key, out var k) ? InputSimulation.KeyState(k) : default;
         }
-        static KeyCode Parse(string name)
-        {
-            if (string.IsNullOrEmpty(name)) return KeyCode.None;
-            string n = name.Trim().ToLowerInvariant();
-            switch (n)
-            {
-                case "up": return KeyCode.UpArrow;
-                case "down": return KeyCode.DownArrow;
-                case "left": return KeyCode.LeftArrow;
-                case "right": return KeyCode.RightArrow;
-                case "enter": case "return": return KeyCode.Return;
-                case "escape": return KeyCode.Escape;
-                case "space": return KeyCode.Space;
-                case "backspace": return KeyCode.Backspace;
-                case "delete": return KeyCode.Delete;
-                case "tab": return KeyCode.Tab;
-                case "left shift": return KeyCode.LeftShift;
-                case "right shift": return KeyCode.RightShift;
-                case "left ctrl": return KeyCode.LeftControl;
-                case "right ctrl": return KeyCode.RightControl;
-                case "left alt": return KeyCode.LeftAlt;
-                case "right alt": return KeyCode.RightAlt;
-            }
-            if (n.Length == 1 && n[0] >= 'a' && n[0] <= 'z') return KeyCode.A + (n[0] - 'a');
-            if (n.Length == 1 && n[0] >= '0' && n[0] <= '9') return KeyCode.Alpha0 + (n[0] - '0');
-            if (n.StartsWith("[") && n.EndsWith("]") && n.Length == 3 && char.IsDigit(n[1])) return KeyCode.Keypad0 + (n[1] - '0');
-            if (n.Length >= 2 && n[0] == 'f' && int.TryParse(n.Substring(1), out int f) && f >= 1 && f <= 15) return KeyCode.F1 + (f - 1);
-            if (Enum.TryParse(name, true, out KeyCode k)) return k;
-            throw new ArgumentException($"Input Key named: {name} is unknown");
-        }
 
         public static bool GetKey(KeyCode key) => State(key).IsPressed;
         public static bool GetKeyDown(KeyCode key) => State(key).WasPressed;
-        public static bool GetKeyUp(KeyCode key) => State(key).WasReleased;
-        public static bool GetKey(string name) => GetKey(Parse(name));
-        public static bool GetKeyDown(string name) => GetKeyDown(Parse(name));
-        public static bool GetKeyUp(string name) => GetKeyUp(Parse(name));
 
         public static bool GetMouseButton(int button) => InputSimulation.MouseButtonState(button).IsPressed;
         public static bool GetMouseButtonDown(int button) => InputSimulation.MouseButtonState(button).WasPressed;
@@ -116,56 +82,5 @@ namespace UnityEngine
 
         public static Vector3 mousePosition { get { var p = InputSimulation.mousePosition; return new Vector3(p.x, p.y, 0f); } }
         public static Vector2 mouseScrollDelta => InputSimulation.ScrollDelta;
-        public static bool mousePresent => true;
-        public static bool anyKey => InputSimulation.AnyKey().IsPressed || AnyButton(s => s.IsPressed);
-        public static bool anyKeyDown => InputSimulation.AnyKey().WasPressed || AnyButton(s => s.WasPressed);
-        public static string inputString => "";
-        public static bool touchSupported => false;
-        public static int touchCount => 0;
-        public static string compositionString => "";
-        public static Vector2 compositionCursorPos { get; set; }
-        public static IMECompositionMode imeCompositionMode { get; set; }
-
-        static bool AnyButton(Func<InputSimulation.ButtonState, bool> test)
-        {
-            for (int i = 0; i < 5; i++) if (test(InputSimulation.MouseButtonState(i))) return true;
-            return false;
-        }
-
-        // The default axes of the engine's input manager.
-        public static float GetAxis(string axisName) => GetAxisRaw(axisName);
-        public static float GetAxisRaw(string axisName)
-        {
-            switch (axisName)
-            {
-                case "Horizontal":
-                    return (GetKey(KeyCode.RightArrow) || GetKey(KeyCode.D) ? 1f : 0f) - (GetKey(KeyCode.LeftArrow) || GetKey(KeyCode.A) ? 1f : 0f);
-                case "Vertical":
-                    return (GetKey(KeyCode.UpArrow) || GetKey(KeyCode.W) ? 1f : 0f) - (GetKey(KeyCode.DownArrow) || GetKey(KeyCode.S) ? 1f : 0f);
-                case "Mouse X": return InputSimulation.MouseDelta.x * 0.1f;
-                case "Mouse Y": return InputSimulation.MouseDelta.y * 0.1f;
-                case "Mouse ScrollWheel": return InputSimulation.ScrollDelta.y * 0.1f;
-                default: throw new ArgumentException($"Input Axis {axisName} is not setup.");
-            }
-        }
-        public static bool GetButton(string buttonName) => ButtonState(buttonName).IsPressed;
-        public static bool GetButtonDown(string buttonName) => ButtonState(buttonName).WasPressed;
-        public static bool GetButtonUp(string buttonName) => ButtonState(buttonName).WasReleased;
-        static InputSimulation.ButtonState ButtonState(string buttonName)
-        {
-            switch (buttonName)
-            {
-                case "Fire1": return InputSimulation.Combine(State(KeyCode.LeftControl), State(KeyCode.Mouse0));
-                case "Fire2": return InputSimulation.Combine(State(KeyCode.LeftAlt), State(KeyCode.Mouse1));
-                case "Fire3": return InputSimulation.Combine(State(KeyCode.LeftShift), State(KeyCode.Mouse2));
-                case "Jump": return State(KeyCode.Space);
-                case "Submit": return State(KeyCode.Return);
-                case "Cancel": return State(KeyCode.Escape);
-                default: throw new ArgumentException($"Input Button {buttonName} is not setup.");
-            }
-        }
-        public static void ResetInputAxes() => InputSimulation.Reset();
     }
-
-    public enum IMECompositionMode { Auto = 0, On = 1, Off = 2 }
 }

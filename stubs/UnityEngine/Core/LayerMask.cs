@@ -22,12 +22,6 @@ namespace UnityEngine
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
         public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
 
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer > 31) return "";
-            lock (gate) return names[layer] ?? "";
-        }
-
         // An unknown name gets the next free slot from 8 on (-1 for an empty name or when all are taken).
         public static int NameToLayer(string layerName)
         {

@@ -39,8 +39,6 @@ namespace UnityEngine
             }
         }
 
-        internal static bool Has(Component c, string name) => Find(c.GetType(), name, 0) != null;
-
         // Calls a message on one component; an IEnumerator result runs as a coroutine (as Start may).
         internal static void Call(Object c, string name, params object[] args)
         {

@@ -45,7 +45,6 @@ namespace UnityEngine
         public static void Destroy(Object obj) => Destroy(obj, 0f);
         public static void Destroy(Object obj, float t) => Lifecycle.ScheduleDestroy(obj, t);
         public static void DestroyImmediate(Object obj) => Lifecycle.DestroyNow(obj);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Lifecycle.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object target) { }
 
         // Called when a non-GameObject, non-Component object is destroyed (textures, materials...).
@@ -56,41 +55,13 @@ namespace UnityEngine
             => FindObjectsByType<T>(FindObjectsInactive.Exclude, sortMode);
         public static T[] FindObjectsByType<T>(FindObjectsInactive findObjectsInactive, FindObjectsSortMode sortMode) where T : Object
             => SceneObjects.Find(typeof(T), findObjectsInactive == FindObjectsInactive.Include, sortMode == FindObjectsSortMode.InstanceID).Cast<T>().ToArray();
-        public static Object[] FindObjectsByType(Type type, FindObjectsSortMode sortMode)
-            => SceneObjects.Find(type, false, sortMode == FindObjectsSortMode.InstanceID).ToArray();
-        public static Object[] FindObjectsByType(Type type, FindObjectsInactive findObjectsInactive, FindObjectsSortMode sortMode)
-            => SceneObjects.Find(type, findObjectsInactive == FindObjectsInactive.Include, sortMode == FindObjectsSortMode.InstanceID).ToArray();
         public static T FindFirstObjectByType<T>() where T : Object => (T)SceneObjects.Find(typeof(T), false, true).FirstOrDefault();
-        public static T FindFirstObjectByType<T>(FindObjectsInactive findObjectsInactive) where T : Object
-            => (T)SceneObjects.Find(typeof(T), findObjectsInactive == FindObjectsInactive.Include, true).FirstOrDefault();
-        public static T FindAnyObjectByType<T>() where T : Object => (T)SceneObjects.Find(typeof(T), false, false).FirstOrDefault();
-        public static T FindAnyObjectByType<T>(FindObjectsInactive findObjectsInactive) where T : Object
-            => (T)SceneObjects.Find(typeof(T), findObjectsInactive == FindObjectsInactive.Include, false).FirstOrDefault();
         public static T FindObjectOfType<T>() where T : Object => FindFirstObjectByType<T>();
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object
-            => (T)SceneObjects.Find(typeof(T), includeInactive, true).FirstOrDefault();
-        public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsByType<T>(FindObjectsSortMode.None);
-        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
-            => SceneObjects.Find(typeof(T), includeInactive, false).Cast<T>().ToArray();
-        public static Object FindObjectOfType(Type type) => SceneObjects.Find(type, false, true).FirstOrDefault();
-        public static Object[] FindObjectsOfType(Type type) => SceneObjects.Find(type, false, false).ToArray();
 
         // ---- instantiation ----
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Instantiate(original, null, false, null, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Instantiate(original, parent, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-            => (T)Cloner.Instantiate(original, parent, worldPositionStays, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
             => (T)Cloner.Instantiate(original, null, true, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-            => (T)Cloner.Instantiate(original, parent, true, position, rotation);
-        public static Object Instantiate(Object original) => Cloner.Instantiate(original, null, false, null, null);
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Instantiate(original, parent, false, null, null);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-            => Cloner.Instantiate(original, parent, instantiateInWorldSpace, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-            => Cloner.Instantiate(original, null, true, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-            => Cloner.Instantiate(original, parent, true, position, rotation);
     }
 }

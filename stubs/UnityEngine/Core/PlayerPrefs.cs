@@ -8,11 +8,6 @@ using System.Text.Json.Nodes;
 
 namespace UnityEngine
 {
-    public class PlayerPrefsException : Exception
-    {
-        public PlayerPrefsException(string error) : base(error) { }
-    }
-
     public static class PlayerPrefs
     {
         static readonly object gate = new object();
@@ -46,7 +41,6 @@ namespace UnityEngine
 
         public static bool HasKey(string key) { lock (gate) return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { lock (gate) Values.Remove(key); }
-        public static void DeleteAll() { lock (gate) Values.Clear(); }
 
         public static void SetInt(string key, int value) { lock (gate) Values[key] = value; }
         public static void SetFloat(string key, float value) { lock (gate) Values[key] = value; }

@@ -7,7 +7,6 @@ namespace UnityEngine
 {
     public sealed class RectTransform : Transform
     {
-        public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
         public enum Axis { Horizontal = 0, Vertical = 1 }
 
         internal Vector2 m_anchorMin = new Vector2(0.5f, 0.5f);
@@ -39,11 +38,6 @@ namespace UnityEngine
         {
             get => Driven ? ScreenSize * 0.5f : m_anchoredPosition;
             set { m_anchoredPosition = value; hasChanged = true; }
-        }
-        public Vector3 anchoredPosition3D
-        {
-            get { var a = anchoredPosition; return new Vector3(a.x, a.y, m_localPosition.z); }
-            set { m_anchoredPosition = new Vector2(value.x, value.y); m_localPosition.z = value.z; hasChanged = true; }
         }
 
         public Vector2 offsetMin
@@ -127,20 +121,6 @@ namespace UnityEngine
             sd[i] = size - ParentRect.size[i] * (m_anchorMax[i] - m_anchorMin[i]);
             sizeDelta = sd;
         }
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            int axis = edge == Edge.Top || edge == Edge.Bottom ? 1 : 0;
-            bool end = edge == Edge.Top || edge == Edge.Right;
-            float a = end ? 1f : 0f;
-            var amin = m_anchorMin; amin[axis] = a; m_anchorMin = amin;
-            var amax = m_anchorMax; amax[axis] = a; m_anchorMax = amax;
-            var sd = m_sizeDelta; sd[axis] = size; m_sizeDelta = sd;
-            var ap = m_anchoredPosition;
-            ap[axis] = end ? -inset - size * (1f - m_pivot[axis]) : inset + size * m_pivot[axis];
-            m_anchoredPosition = ap;
-            Dimensions();
-        }
-        public void ForceUpdateRectTransforms() { }
 
         internal override void OnParentChanged() => Dimensions();
 

@@ -11,7 +11,6 @@ namespace UnityEngine
         static readonly Dictionary<(string, Type), Object> loaded = new Dictionary<(string, Type), Object>();
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-        public static Object Load(string path) => Load(path, typeof(Object));
         public static Object Load(string path, Type systemTypeInstance)
         {
             if (path == null) return null;
@@ -29,14 +28,7 @@ namespace UnityEngine
             return go.GetComponent(type) ?? (type.IsAbstract ? null : SceneObjects.AsAsset(() => go.AddComponent(type)));
         }
 
-        public static T[] LoadAll<T>(string path) where T : Object => Array.Empty<T>();
-        public static Object[] LoadAll(string path) => Array.Empty<Object>();
-
         public static T[] FindObjectsOfTypeAll<T>() where T : Object => SceneObjects.Find(typeof(T), true, false, true).Cast<T>().ToArray();
-        public static Object[] FindObjectsOfTypeAll(Type type) => SceneObjects.Find(type, true, false, true).ToArray();
-
-        public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
-        public static void UnloadAsset(Object assetToUnload) { }
 
         static GameObject MakePrefab(string path)
         {
@@ -61,16 +53,5 @@ namespace UnityEngine
             }
             catch (Exception) { return null; }
         }
-    }
-
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone => true;
-        public float progress => 1f;
-        public int priority { get; set; }
-        public bool allowSceneActivation { get; set; } = true;
-#pragma warning disable CS0067
-        public event Action<AsyncOperation> completed;
-#pragma warning restore CS0067
     }
 }

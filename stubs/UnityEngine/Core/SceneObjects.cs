@@ -46,18 +46,6 @@ namespace UnityEngine
         internal static void Register(GameObject go) => (go.isAsset ? assets : gameObjects).Add(go);
         internal static void Unregister(GameObject go) { gameObjects.Remove(go); assets.Remove(go); }
 
-        internal static int RootIndex(Transform t)
-        {
-            int i = 0;
-            foreach (var go in gameObjects)
-            {
-                if (go.transformComponent.parentTransform != null || go.isAsset != t.gameObject.isAsset) continue;
-                if (go.transformComponent == t) return i;
-                i++;
-            }
-            return -1;
-        }
-
         // Components (or GameObjects) of a type on scene objects; inactive objects only when asked.
         internal static IEnumerable<Object> Find(Type type, bool includeInactive, bool sorted, bool includeAssets = false)
         {

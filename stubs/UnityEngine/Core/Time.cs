@@ -6,7 +6,7 @@ namespace UnityEngine
     public static class Time
     {
         static readonly Stopwatch clock = Stopwatch.StartNew();
-        internal static double timeD, unscaledTimeD, fixedTimeD, fixedUnscaledTimeD, levelLoadTimeD;
+        internal static double timeD, unscaledTimeD, fixedTimeD, fixedUnscaledTimeD;
         internal static float frameDelta, unscaledFrameDelta;
         internal static bool inFixedStep;
         static float scale = 1f;
@@ -15,17 +15,11 @@ namespace UnityEngine
         public static float time => (float)timeAsDouble;
         public static double timeAsDouble => inFixedStep ? fixedTimeD : timeD;
         public static float deltaTime => inFixedStep ? fixedDelta : frameDelta;
-        public static float smoothDeltaTime => deltaTime;
         public static float unscaledTime => (float)unscaledTimeD;
-        public static double unscaledTimeAsDouble => unscaledTimeD;
         public static float unscaledDeltaTime => inFixedStep ? fixedUnscaledDeltaTime : unscaledFrameDelta;
-        public static float fixedTime => (float)fixedTimeD;
-        public static double fixedTimeAsDouble => fixedTimeD;
-        public static float fixedUnscaledTime => (float)fixedUnscaledTimeD;
         public static float fixedUnscaledDeltaTime => scale > 0f ? fixedDelta / scale : fixedDelta;
         public static float fixedDeltaTime { get => fixedDelta; set => fixedDelta = value > 0.0001f ? value : 0.0001f; }
         public static float maximumDeltaTime { get; set; } = 1f / 3f;
-        public static float maximumParticleDeltaTime { get; set; } = 0.03f;
         public static float timeScale
         {
             get => scale;
@@ -37,9 +31,5 @@ namespace UnityEngine
         }
         public static int frameCount { get; internal set; }
         public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
-        public static double realtimeSinceStartupAsDouble => clock.Elapsed.TotalSeconds;
-        public static float timeSinceLevelLoad => (float)(timeD - levelLoadTimeD);
-        public static bool inFixedTimeStep => inFixedStep;
-        public static int captureFramerate { get; set; }
     }
 }

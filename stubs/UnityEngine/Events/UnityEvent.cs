@@ -14,15 +14,6 @@ namespace UnityEngine.Events
             if (d != null) listeners.Add(d);
         }
 
-        // Removes every registration of that delegate (same target and method).
-        protected void Remove(Delegate d)
-        {
-            if (d == null) return;
-            listeners.RemoveAll(x => x.Equals(d));
-        }
-
-        public void RemoveAllListeners() => listeners.Clear();
-
         // A snapshot, so a listener may add or remove listeners while the event runs.
         protected Delegate[] Snapshot() => listeners.ToArray();
     }
@@ -31,7 +22,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => Remove(call);
 
         public void Invoke()
         {
@@ -43,7 +33,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
 
         public void Invoke(T0 arg0)
         {

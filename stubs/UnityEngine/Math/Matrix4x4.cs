@@ -13,14 +13,6 @@ namespace UnityEngine
         public float m02, m12, m22, m32;
         public float m03, m13, m23, m33;
 
-        public Matrix4x4(Vector4 column0, Vector4 column1, Vector4 column2, Vector4 column3)
-        {
-            m00 = column0.x; m10 = column0.y; m20 = column0.z; m30 = column0.w;
-            m01 = column1.x; m11 = column1.y; m21 = column1.z; m31 = column1.w;
-            m02 = column2.x; m12 = column2.y; m22 = column2.z; m32 = column2.w;
-            m03 = column3.x; m13 = column3.y; m23 = column3.z; m33 = column3.w;
-        }
-
         public float this[int row, int column]
         {
             get => this[row + column * 4];
@@ -70,30 +62,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector4 GetRow(int index)
-        {
-            switch (index)
-            {
-                case 0: return new Vector4(m00, m01, m02, m03);
-                case 1: return new Vector4(m10, m11, m12, m13);
-                case 2: return new Vector4(m20, m21, m22, m23);
-                case 3: return new Vector4(m30, m31, m32, m33);
-                default: throw new IndexOutOfRangeException("Invalid row index!");
-            }
-        }
-
-        public void SetColumn(int index, Vector4 column)
-        {
-            this[0, index] = column.x; this[1, index] = column.y; this[2, index] = column.z; this[3, index] = column.w;
-        }
-
-        public void SetRow(int index, Vector4 row)
-        {
-            this[index, 0] = row.x; this[index, 1] = row.y; this[index, 2] = row.z; this[index, 3] = row.w;
-        }
-
-        public Vector3 GetPosition() => new Vector3(m03, m13, m23);
-
         public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
         {
             Matrix4x4 r = new Matrix4x4();
@@ -115,40 +83,11 @@ namespace UnityEngine
 
         public static bool operator !=(Matrix4x4 lhs, Matrix4x4 rhs) => !(lhs == rhs);
 
-        // Full projective transform of a point (divides by w).
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            float x = m00 * p.x + m01 * p.y + m02 * p.z + m03;
-            float y = m10 * p.x + m11 * p.y + m12 * p.z + m13;
-            float z = m20 * p.x + m21 * p.y + m22 * p.z + m23;
-            float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-            w = 1f / w;
-            return new Vector3(x * w, y * w, z * w);
-        }
-
         // Affine transform of a point (ignores the bottom row).
         public Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(
             m00 * p.x + m01 * p.y + m02 * p.z + m03,
             m10 * p.x + m11 * p.y + m12 * p.z + m13,
             m20 * p.x + m21 * p.y + m22 * p.z + m23);
-
-        public Vector3 MultiplyVector(Vector3 v) => new Vector3(
-            m00 * v.x + m01 * v.y + m02 * v.z,
-            m10 * v.x + m11 * v.y + m12 * v.z,
-            m20 * v.x + m21 * v.y + m22 * v.z);
-
-        public Plane TransformPlane(Plane plane)
-        {
-            // Planes transform by the inverse transpose.
-            Matrix4x4 it = inverse;
-            Vector3 n = plane.normal;
-            float d = plane.distance;
-            float x = it.m00 * n.x + it.m10 * n.y + it.m20 * n.z + it.m30 * d;
-            float y = it.m01 * n.x + it.m11 * n.y + it.m21 * n.z + it.m31 * d;
-            float z = it.m02 * n.x + it.m12 * n.y + it.m22 * n.z + it.m32 * d;
-            float w = it.m03 * n.x + it.m13 * n.y + it.m23 * n.z + it.m33 * d;
-            return new Plane(new Vector3(x, y, z), w);
-        }
 
         public static Matrix4x4 Translate(Vector3 v)
         {
@@ -184,40 +123,6 @@ namespace UnityEngine
             m.m02 *= s.z; m.m12 *= s.z; m.m22 *= s.z;
             m.m03 = pos.x; m.m13 = pos.y; m.m23 = pos.z;
             return m;
-        }
-
-        public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
-
-        public static bool Inverse3DAffine(Matrix4x4 input, ref Matrix4x4 result)
-        {
-            if (input.determinant == 0f) return false;
-            result = input.inverse;
-            return true;
-        }
-
-        public static Matrix4x4 Inverse(Matrix4x4 m) => m.inverse;
-        public static Matrix4x4 Transpose(Matrix4x4 m) => m.transpose;
-        public static float Determinant(Matrix4x4 m) => m.determinant;
-
-        public Matrix4x4 transpose
-        {
-            get
-            {
-                Matrix4x4 t = new Matrix4x4();
-                for (int r = 0; r < 4; r++)
-                    for (int c = 0; c < 4; c++)
-                        t[r, c] = this[c, r];
-                return t;
-            }
-        }
-
-        public float determinant
-        {
-            get
-            {
-                Cofactors(ToDoubles(), out double det);
-                return (float)det;
-            }
         }
 
         // General inverse by cofactors, in double precision; a singular matrix gives zero.
@@ -272,42 +177,6 @@ namespace UnityEngine
             return adj;
         }
 
-        public bool isIdentity => this == identity;
-
-        public Quaternion rotation
-        {
-            get
-            {
-                Vector3 c0 = new Vector3(m00, m10, m20).normalized;
-                Vector3 c1 = new Vector3(m01, m11, m21).normalized;
-                Vector3 c2 = new Vector3(m02, m12, m22).normalized;
-                if (Vector3.Dot(Vector3.Cross(c0, c1), c2) < 0f) c0 = -c0; // mirrored: flip one axis
-                return Quaternion.FromBasis(c0, c1, c2);
-            }
-        }
-
-        public Vector3 lossyScale
-        {
-            get
-            {
-                float sx = new Vector3(m00, m10, m20).magnitude;
-                float sy = new Vector3(m01, m11, m21).magnitude;
-                float sz = new Vector3(m02, m12, m22).magnitude;
-                if (determinant < 0f) sx = -sx;
-                return new Vector3(sx, sy, sz);
-            }
-        }
-
-        public bool ValidTRS()
-        {
-            Vector3 c0 = new Vector3(m00, m10, m20), c1 = new Vector3(m01, m11, m21), c2 = new Vector3(m02, m12, m22);
-            const float eps = 1e-4f;
-            return Math.Abs(m30) < eps && Math.Abs(m31) < eps && Math.Abs(m32) < eps && Math.Abs(m33 - 1f) < eps &&
-                   Math.Abs(Vector3.Dot(c0, c1)) < eps * Math.Max(1f, c0.magnitude * c1.magnitude) &&
-                   Math.Abs(Vector3.Dot(c0, c2)) < eps * Math.Max(1f, c0.magnitude * c2.magnitude) &&
-                   Math.Abs(Vector3.Dot(c1, c2)) < eps * Math.Max(1f, c1.magnitude * c2.magnitude);
-        }
-
         // Right-handed (OpenGL-style) projections, clip z in [-1, 1], camera looking down -Z.
         public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
         {
@@ -333,26 +202,6 @@ namespace UnityEngine
             return m;
         }
 
-        public static Matrix4x4 Frustum(float left, float right, float bottom, float top, float zNear, float zFar)
-        {
-            Matrix4x4 m = new Matrix4x4();
-            m.m00 = 2f * zNear / (right - left);
-            m.m11 = 2f * zNear / (top - bottom);
-            m.m02 = (right + left) / (right - left);
-            m.m12 = (top + bottom) / (top - bottom);
-            m.m22 = -(zFar + zNear) / (zFar - zNear);
-            m.m23 = -2f * zFar * zNear / (zFar - zNear);
-            m.m32 = -1f;
-            return m;
-        }
-
-        // An object transform at 'from' whose +Z points at 'to' (not a view matrix).
-        public static Matrix4x4 LookAt(Vector3 from, Vector3 to, Vector3 up)
-        {
-            Quaternion q = Quaternion.LookRotation(to - from, up);
-            return TRS(from, q, Vector3.one);
-        }
-
         public override bool Equals(object other) => other is Matrix4x4 m && Equals(m);
 
         public bool Equals(Matrix4x4 other)
@@ -365,7 +214,6 @@ namespace UnityEngine
             GetColumn(0).GetHashCode() ^ (GetColumn(1).GetHashCode() << 2) ^ (GetColumn(2).GetHashCode() >> 2) ^ (GetColumn(3).GetHashCode() >> 1);
 
         public override string ToString() => ToString(null, null);
-        public string ToString(string format) => ToString(format, null);
 
         // Four rows, tab-separated, each ending in a newline.
         public string ToString(string format, IFormatProvider formatProvider)

@@ -7,15 +7,12 @@ namespace UnityEngine
         [SerializeField] private bool m_Enabled = true;
         [SerializeField] private bool m_IsTrigger;
         [SerializeField] private PhysicsMaterial m_Material;
-        [SerializeField] private float m_ContactOffset = 0.01f;
 
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public bool isTrigger { get => m_IsTrigger; set => m_IsTrigger = value; }
-        public float contactOffset { get => m_ContactOffset; set => m_ContactOffset = value; }
 
         // The engine's material getter copies the shared one; the stand-in keeps one instance.
         public PhysicsMaterial material { get => m_Material; set => m_Material = value; }
-        public PhysicsMaterial sharedMaterial { get => m_Material; set => m_Material = value; }
 
         /// The Rigidbody on this object or its nearest parent that has one.
         public Rigidbody attachedRigidbody

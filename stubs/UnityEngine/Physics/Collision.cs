@@ -5,9 +5,7 @@ namespace UnityEngine
     public class Collision
     {
         public Collider collider { get; internal set; }
-        public Vector3 relativeVelocity { get; internal set; }
         public Rigidbody rigidbody => collider == null ? null : collider.attachedRigidbody;
-        public Transform transform => rigidbody != null ? rigidbody.transform : collider == null ? null : collider.transform;
         public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider == null ? null : collider.gameObject;
     }
 }

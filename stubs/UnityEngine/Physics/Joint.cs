@@ -6,16 +6,11 @@ namespace UnityEngine
     public class Joint : Component
     {
         [SerializeField] private Rigidbody m_ConnectedBody;
-        [SerializeField] private Vector3 m_Anchor = Vector3.zero;
         [SerializeField] private Vector3 m_ConnectedAnchor = Vector3.zero;
         [SerializeField] private bool m_AutoConfigureConnectedAnchor = true;
-        [SerializeField] private Vector3 m_Axis = Vector3.right;
         [SerializeField] private bool m_EnableCollision;
-        [SerializeField] private bool m_EnablePreprocessing = true;
         [SerializeField] private float m_BreakForce = float.PositiveInfinity;
         [SerializeField] private float m_BreakTorque = float.PositiveInfinity;
-        [SerializeField] private float m_MassScale = 1f;
-        [SerializeField] private float m_ConnectedMassScale = 1f;
 
         // The connected body's pose in this body's frame, taken when the connection is made.
         private bool hasRelativePose, broken;
@@ -34,16 +29,11 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 anchor { get => m_Anchor; set => m_Anchor = value; }
         public Vector3 connectedAnchor { get => m_ConnectedAnchor; set => m_ConnectedAnchor = value; }
         public bool autoConfigureConnectedAnchor { get => m_AutoConfigureConnectedAnchor; set => m_AutoConfigureConnectedAnchor = value; }
-        public Vector3 axis { get => m_Axis; set => m_Axis = value; }
         public bool enableCollision { get => m_EnableCollision; set => m_EnableCollision = value; }
-        public bool enablePreprocessing { get => m_EnablePreprocessing; set => m_EnablePreprocessing = value; }
         public float breakForce { get => m_BreakForce; set => m_BreakForce = value; }
         public float breakTorque { get => m_BreakTorque; set => m_BreakTorque = value; }
-        public float massScale { get => m_MassScale; set => m_MassScale = value; }
-        public float connectedMassScale { get => m_ConnectedMassScale; set => m_ConnectedMassScale = value; }
 
         internal bool RelativePose(out Vector3 position, out Quaternion rotation)
         {

@@ -5,10 +5,7 @@ namespace UnityEngine
     public class MeshCollider : Collider
     {
         [SerializeField] private Mesh m_Mesh;
-        [SerializeField] private bool m_Convex;
         private bool meshAssigned;
-
-        public bool convex { get => m_Convex; set => m_Convex = value; }
 
         public Mesh sharedMesh
         {

@@ -1,5 +1,5 @@
-// Stand-in for the engine's physics enums (UnityEngine): ForceMode, RigidbodyConstraints, QueryTriggerInteraction,
-// CollisionDetectionMode, RigidbodyInterpolation and PhysicsMaterialCombine.
+// Stand-in for the engine's physics enums (UnityEngine): ForceMode, RigidbodyConstraints, QueryTriggerInteraction
+// and PhysicsMaterialCombine.
 using System;
 
 namespace UnityEngine
@@ -32,21 +32,6 @@ namespace UnityEngine
         UseGlobal = 0,
         Ignore = 1,
         Collide = 2
-    }
-
-    public enum CollisionDetectionMode
-    {
-        Discrete = 0,
-        Continuous = 1,
-        ContinuousDynamic = 2,
-        ContinuousSpeculative = 3
-    }
-
-    public enum RigidbodyInterpolation
-    {
-        None = 0,
-        Interpolate = 1,
-        Extrapolate = 2
     }
 
     public enum PhysicsMaterialCombine

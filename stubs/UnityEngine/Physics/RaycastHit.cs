@@ -10,6 +10,5 @@ namespace UnityEngine
         public float distance { get; set; }
         public Collider collider { get => hitCollider; internal set => hitCollider = value; }
         public Transform transform => hitCollider == null ? null : hitCollider.transform;
-        public Rigidbody rigidbody => hitCollider == null ? null : hitCollider.attachedRigidbody;
     }
 }

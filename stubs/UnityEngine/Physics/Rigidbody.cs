@@ -8,16 +8,10 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         [SerializeField] private float m_Mass = 1f;
-        [SerializeField] private float m_LinearDamping;
-        [SerializeField] private float m_AngularDamping = 0.05f;
         [SerializeField] private bool m_UseGravity = true;
         [SerializeField] private bool m_IsKinematic;
         [SerializeField] private RigidbodyConstraints m_Constraints;
-        [SerializeField] private RigidbodyInterpolation m_Interpolate;
-        [SerializeField] private CollisionDetectionMode m_CollisionDetection;
         [SerializeField] private bool m_DetectCollisions = true;
-        [SerializeField] private float m_MaxAngularVelocity = 50f;
-        [SerializeField] private float m_MaxLinearVelocity = 1e16f;
 
         [SerializeField] private Vector3 centerOfMassLocal;
         private Vector3 linear, angular;
@@ -31,34 +25,14 @@ namespace UnityEngine
         public bool isKinematic { get => m_IsKinematic; set => m_IsKinematic = value; }
         public bool detectCollisions { get => m_DetectCollisions; set => m_DetectCollisions = value; }
         public RigidbodyConstraints constraints { get => m_Constraints; set => m_Constraints = value; }
-        public RigidbodyInterpolation interpolation { get => m_Interpolate; set => m_Interpolate = value; }
-        public CollisionDetectionMode collisionDetectionMode { get => m_CollisionDetection; set => m_CollisionDetection = value; }
-        public float maxAngularVelocity { get => m_MaxAngularVelocity; set => m_MaxAngularVelocity = value; }
-        public float maxLinearVelocity { get => m_MaxLinearVelocity; set => m_MaxLinearVelocity = value; }
-
-        // Damping is held, not applied.
-        public float linearDamping { get => m_LinearDamping; set => m_LinearDamping = value; }
-        public float angularDamping { get => m_AngularDamping; set => m_AngularDamping = value; }
-        public float drag { get => m_LinearDamping; set => m_LinearDamping = value; }
-        public float angularDrag { get => m_AngularDamping; set => m_AngularDamping = value; }
 
         public Vector3 linearVelocity { get => linear; set => linear = value; }
-        public Vector3 velocity { get => linear; set => linear = value; }
         /// World angular velocity in radians per second.
         public Vector3 angularVelocity { get => angular; set => angular = value; }
 
         /// Centre of mass in the body's frame (position and rotation, no scale); zero until set.
         public Vector3 centerOfMass { get => centerOfMassLocal; set => centerOfMassLocal = value; }
         public Vector3 worldCenterOfMass => transform.position + transform.rotation * centerOfMassLocal;
-        public void ResetCenterOfMass() => centerOfMassLocal = Vector3.zero;
-
-        /// The body's pose, which is its transform's world pose.
-        public Vector3 position { get => transform.position; set => transform.position = value; }
-        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
-
-        /// Set the pose that the next physics step gives the body.
-        public void MovePosition(Vector3 position) { movePosition = position; hasMovePosition = true; }
-        public void MoveRotation(Quaternion rotation) { moveRotation = rotation; hasMoveRotation = true; }
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
@@ -72,9 +46,6 @@ namespace UnityEngine
             }
         }
 
-        public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddForce(new Vector3(x, y, z), mode);
-        public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) => AddForce(transform.TransformDirection(force), mode);
-
         /// Torque is taken per unit of mass (the stand-in has no inertia tensor).
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
         {
@@ -87,9 +58,6 @@ namespace UnityEngine
                 case ForceMode.VelocityChange: angular += torque; break;
             }
         }
-
-        public void AddTorque(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddTorque(new Vector3(x, y, z), mode);
-        public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) => AddTorque(transform.TransformDirection(torque), mode);
 
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)
         {

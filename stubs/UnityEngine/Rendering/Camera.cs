@@ -47,8 +47,6 @@ namespace UnityEngine
         public float fieldOfView { get => m_FieldOfView; set => m_FieldOfView = value; }
         public float nearClipPlane { get => m_NearClipPlane; set => m_NearClipPlane = value; }
         public float farClipPlane { get => m_FarClipPlane; set => m_FarClipPlane = value; }
-        public bool orthographic { get => m_Orthographic; set => m_Orthographic = value; }
-        public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
         public CameraClearFlags clearFlags { get => m_ClearFlags; set => m_ClearFlags = value; }
         public Color backgroundColor { get => m_BackgroundColor; set => m_BackgroundColor = value; }
         public int cullingMask { get => m_CullingMask; set => m_CullingMask = value; }
@@ -111,8 +109,6 @@ namespace UnityEngine
             }
         }
 
-        public void ResetAspect() => m_HasAspect = false;
-
         // OpenGL-style projection (view space looks down -Z, clip z in [-1, 1]); fieldOfView is the vertical angle.
         public Matrix4x4 projectionMatrix
         {
@@ -133,8 +129,6 @@ namespace UnityEngine
             }
         }
 
-        public void ResetProjectionMatrix() => m_HasProjection = false;
-
         // World to view space: the camera's pose (scale ignored) with z flipped, so the camera looks down -Z.
         public Matrix4x4 worldToCameraMatrix
         {
@@ -151,8 +145,6 @@ namespace UnityEngine
                 m_HasWorldToCamera = true;
             }
         }
-
-        public void ResetWorldToCameraMatrix() => m_HasWorldToCamera = false;
 
         public Matrix4x4 cameraToWorldMatrix => worldToCameraMatrix.inverse;
 
@@ -198,16 +190,6 @@ namespace UnityEngine
             return new Vector3(v.x / w, v.y / w, v.z / w);
         }
 
-        public Vector3 ViewportToWorldPoint(Vector3 position)
-        {
-            NearFar(position, out Vector3 near, out Vector3 far);
-            float dz = far.z - near.z;
-            float t = Math.Abs(dz) < 1e-20f ? 0f : (-position.z - near.z) / dz;
-            return cameraToWorldMatrix.MultiplyPoint3x4(near + (far - near) * t);
-        }
-
-        public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(ScreenToViewportPoint(position));
-
         // A world ray from the near plane through the point, as the engine gives.
         public Ray ViewportPointToRay(Vector3 position)
         {
@@ -228,20 +210,7 @@ namespace UnityEngine
             list.Add(buffer);
         }
 
-        public void RemoveCommandBuffer(CameraEvent evt, CommandBuffer buffer)
-        {
-            if (commandBuffers.TryGetValue(evt, out List<CommandBuffer> list))
-                list.RemoveAll(b => ReferenceEquals(b, buffer));
-        }
-
-        public void RemoveCommandBuffers(CameraEvent evt) => commandBuffers.Remove(evt);
-
         public void RemoveAllCommandBuffers() => commandBuffers.Clear();
-
-        public CommandBuffer[] GetCommandBuffers(CameraEvent evt) =>
-            commandBuffers.TryGetValue(evt, out List<CommandBuffer> list) ? list.ToArray() : Array.Empty<CommandBuffer>();
-
-        public int commandBufferCount => commandBuffers.Values.Sum(l => l.Count);
 
         // ---- Copying ----
 
@@ -297,8 +266,6 @@ namespace UnityEngine
         }
 
         public static Camera[] allCameras => EnabledCameras().ToArray();
-
-        public static int allCamerasCount => EnabledCameras().Count;
 
         // Enabled cameras on active objects, in depth order (scene order among equals).
         private static List<Camera> EnabledCameras()

@@ -4,19 +4,12 @@ namespace UnityEngine
     public static class GL
     {
         public const int LINES = 1;
-        public const int LINE_STRIP = 2;
         public const int TRIANGLES = 4;
-        public const int TRIANGLE_STRIP = 5;
         public const int QUADS = 7;
 
         public static void Begin(int mode) { }
         public static void End() { }
         public static void Vertex(Vector3 v) { }
-        public static void Vertex3(float x, float y, float z) { }
         public static void Color(Color c) { }
-        public static void PushMatrix() { }
-        public static void PopMatrix() { }
-        public static void LoadOrtho() { }
-        public static void MultMatrix(Matrix4x4 m) { }
     }
 }

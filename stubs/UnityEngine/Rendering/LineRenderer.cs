@@ -7,8 +7,7 @@ namespace UnityEngine
     public sealed class LineRenderer : Renderer
     {
         [SerializeField] private List<Vector3> m_Positions = new List<Vector3>();
-        [SerializeField] private float m_StartWidth = 1f, m_EndWidth = 1f, m_WidthMultiplier = 1f;
-        [SerializeField] private Color m_StartColor = Color.white, m_EndColor = Color.white;
+        [SerializeField] private float m_StartWidth = 1f, m_EndWidth = 1f;
         [SerializeField] private bool m_UseWorldSpace = true, m_Loop;
 
         public int positionCount
@@ -23,25 +22,9 @@ namespace UnityEngine
         }
 
         public void SetPosition(int index, Vector3 position) => m_Positions[index] = position;
-        public Vector3 GetPosition(int index) => m_Positions[index];
-
-        public void SetPositions(Vector3[] positions)
-        {
-            for (int i = 0; i < positions.Length && i < m_Positions.Count; i++) m_Positions[i] = positions[i];
-        }
-
-        public int GetPositions(Vector3[] positions)
-        {
-            int n = Math.Min(positions.Length, m_Positions.Count);
-            for (int i = 0; i < n; i++) positions[i] = m_Positions[i];
-            return n;
-        }
 
         public float startWidth { get => m_StartWidth; set => m_StartWidth = value; }
         public float endWidth { get => m_EndWidth; set => m_EndWidth = value; }
-        public float widthMultiplier { get => m_WidthMultiplier; set => m_WidthMultiplier = value; }
-        public Color startColor { get => m_StartColor; set => m_StartColor = value; }
-        public Color endColor { get => m_EndColor; set => m_EndColor = value; }
         public bool useWorldSpace { get => m_UseWorldSpace; set => m_UseWorldSpace = value; }
         public bool loop { get => m_Loop; set => m_Loop = value; }
 

@@ -19,8 +19,6 @@ namespace UnityEngine
             name = "";
         }
 
-        public int vertexCount => verts.Length;
-
         public Vector3[] vertices
         {
             get => (Vector3[])verts.Clone();
@@ -67,17 +65,6 @@ namespace UnityEngine
             }
         }
 
-        public int[] GetTriangles(int submesh) => (int[])subMeshes[submesh].Clone();
-
-        public void SetTriangles(int[] triangles, int submesh)
-        {
-            if (submesh < 0 || submesh >= subMeshes.Count)
-                throw new IndexOutOfRangeException($"Sub-mesh {submesh} is out of range ({subMeshes.Count} sub-meshes).");
-            if (!ValidIndices(triangles)) return;
-            subMeshes[submesh] = (int[])triangles.Clone();
-            RecalculateBounds();
-        }
-
         public Bounds bounds { get => meshBounds; set => meshBounds = value; }
 
         public void RecalculateBounds()
@@ -107,15 +94,6 @@ namespace UnityEngine
             }
             for (int i = 0; i < sum.Length; i++) sum[i] = Normalised(sum[i]);
             norms = sum;
-        }
-
-        public void Clear()
-        {
-            verts = Array.Empty<Vector3>();
-            norms = Array.Empty<Vector3>();
-            uvs = Array.Empty<Vector2>();
-            subMeshes = new List<int[]> { Array.Empty<int>() };
-            meshBounds = default;
         }
 
         // The copy that MeshFilter.mesh hands out ("<name> Instance").

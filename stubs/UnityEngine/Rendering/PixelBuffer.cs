@@ -43,8 +43,6 @@ namespace UnityEngine
 
         public Color32 Get(int x, int y) => pending ? fill : data[y * Width + x];
 
-        public void Set(int x, int y, Color32 c) => Data[y * Width + x] = c;
-
         public void Fill(Color32 c)
         {
             pending = true;
@@ -121,8 +119,6 @@ namespace UnityEngine
 
     internal static class PixelConvert
     {
-        public static Color32 ToColor32(Color c) => c;
-
         public static Color ToColor(Color32 c) => c;
 
         public static bool IsZero(Color32 c) => c.r == 0 && c.g == 0 && c.b == 0 && c.a == 0;

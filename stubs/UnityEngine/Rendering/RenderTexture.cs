@@ -24,12 +24,6 @@ namespace UnityEngine
         public int depthBufferBits;
         public int msaaSamples;
 
-        public RenderTextureDescriptor(int width, int height)
-            : this(width, height, RenderTextureFormat.Default, 0) { }
-
-        public RenderTextureDescriptor(int width, int height, RenderTextureFormat colorFormat)
-            : this(width, height, colorFormat, 0) { }
-
         public RenderTextureDescriptor(int width, int height, RenderTextureFormat colorFormat, int depthBufferBits)
         {
             this.width = width;
@@ -72,9 +66,6 @@ namespace UnityEngine
 
         public override int width { get => w; set { w = value; buf = null; } }
         public override int height { get => h; set { h = value; buf = null; } }
-        public int depth { get => depthBits; set => depthBits = value; }
-        public RenderTextureFormat format { get => fmt; set => fmt = Resolve(value); }
-        public int antiAliasing { get => aa; set => aa = Math.Max(1, value); }
 
         public RenderTextureDescriptor descriptor
         {
@@ -108,8 +99,6 @@ namespace UnityEngine
         }
 
         public void Release() => buf = null;
-
-        public bool IsCreated() => buf != null;
 
         internal override void OnStandInDestroyed() => Release();
 

@@ -10,14 +10,7 @@ namespace UnityEngine
 
         public static int width => w;
         public static int height => h;
-        public static float dpi => 96f;
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.Windowed;
-
-        public static bool fullScreen
-        {
-            get => fullScreenMode != FullScreenMode.Windowed;
-            set => fullScreenMode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed;
-        }
 
         public static void SetResolution(int width, int height, FullScreenMode fullscreenMode)
         {
@@ -25,9 +18,6 @@ namespace UnityEngine
             if (height > 0) h = height;
             fullScreenMode = fullscreenMode;
         }
-
-        public static void SetResolution(int width, int height, bool fullscreen) =>
-            SetResolution(width, height, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed);
 
         // The screen's pixels: what cameras without a target texture and Blit to null fill.
         internal static PixelBuffer Buffer
@@ -48,11 +38,8 @@ namespace UnityEngine
         private Display() { }
 
         public static Display main => mainDisplay ??= new Display();
-        public static Display[] displays => new[] { main };
 
         public int systemWidth => 1920;
         public int systemHeight => 1080;
-        public int renderingWidth => Screen.width;
-        public int renderingHeight => Screen.height;
     }
 }

@@ -6,8 +6,6 @@ namespace UnityEngine
     public sealed class Shader : Object
     {
         private static readonly Dictionary<string, Shader> shaders = new Dictionary<string, Shader>();
-        private static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
-        private static readonly List<string> idNames = new List<string>();
 
         private Shader() { }
 
@@ -22,18 +20,5 @@ namespace UnityEngine
             }
             return shader;
         }
-
-        public static int PropertyToID(string name)
-        {
-            if (!ids.TryGetValue(name, out int id))
-            {
-                id = idNames.Count;
-                idNames.Add(name);
-                ids[name] = id;
-            }
-            return id;
-        }
-
-        internal static string IdToName(int id) => id >= 0 && id < idNames.Count ? idNames[id] : "<unknown id " + id + ">";
     }
 }

@@ -14,8 +14,6 @@ namespace UnityEngine
         public float pixelsPerUnit { get; private set; }
         // Left, bottom, right, top, in pixels.
         public Vector4 border { get; private set; }
-        // In pixels from the rect's bottom-left corner.
-        public Vector2 pivot => new Vector2(normalisedPivot.x * rect.width, normalisedPivot.y * rect.height);
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
 

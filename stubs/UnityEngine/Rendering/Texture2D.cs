@@ -35,7 +35,6 @@ namespace UnityEngine
             buf = new PixelBuffer(w, h, Normalize(default));
         }
 
-        public TextureFormat format => fmt;
         public override int width => buf.Width;
         public override int height => buf.Height;
         internal override PixelBuffer Pixels => buf;
@@ -76,36 +75,6 @@ namespace UnityEngine
         }
 
         public Color GetPixel(int x, int y) => PixelConvert.ToColor(buf.Get(Wrap(x, width), Wrap(y, height)));
-
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x < 0 || y < 0 || x >= width || y >= height) return;
-            buf.Set(x, y, Normalize(PixelConvert.ToColor32(color)));
-        }
-
-        public Color[] GetPixels() => GetPixels(0, 0, width, height);
-
-        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-        {
-            CheckBlock(x, y, blockWidth, blockHeight);
-            var result = new Color[blockWidth * blockHeight];
-            for (int j = 0; j < blockHeight; j++)
-                for (int i = 0; i < blockWidth; i++)
-                    result[j * blockWidth + i] = PixelConvert.ToColor(buf.Get(x + i, y + j));
-            return result;
-        }
-
-        public void SetPixels(Color[] colors) => SetPixels(0, 0, width, height, colors);
-
-        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-        {
-            CheckBlock(x, y, blockWidth, blockHeight);
-            CheckArray(colors?.Length ?? -1, blockWidth * blockHeight);
-            var d = buf.Data;
-            for (int j = 0; j < blockHeight; j++)
-                for (int i = 0; i < blockWidth; i++)
-                    d[(y + j) * width + x + i] = Normalize(PixelConvert.ToColor32(colors[j * blockWidth + i]));
-        }
 
         public Color32[] GetPixels32() => (Color32[])buf.Data.Clone();
 
@@ -148,8 +117,6 @@ namespace UnityEngine
 
         // Nothing to upload: the pixels are already where readers look.
         public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
-
-        public bool Reinitialize(int width, int height) => Reinitialize(width, height, fmt, false);
 
         public bool Reinitialize(int width, int height, TextureFormat format, bool hasMipMap)
         {

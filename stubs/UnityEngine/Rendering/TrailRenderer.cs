@@ -5,7 +5,6 @@ namespace UnityEngine
     {
         [SerializeField] private float m_Time = 5f, m_StartWidth = 1f, m_EndWidth = 1f, m_MinVertexDistance = 0.1f;
         [SerializeField] private Color m_StartColor = Color.white, m_EndColor = Color.white;
-        [SerializeField] private bool m_Emitting = true;
 
         public float time { get => m_Time; set => m_Time = value; }
         public float startWidth { get => m_StartWidth; set => m_StartWidth = value; }
@@ -13,7 +12,6 @@ namespace UnityEngine
         public float minVertexDistance { get => m_MinVertexDistance; set => m_MinVertexDistance = value; }
         public Color startColor { get => m_StartColor; set => m_StartColor = value; }
         public Color endColor { get => m_EndColor; set => m_EndColor = value; }
-        public bool emitting { get => m_Emitting; set => m_Emitting = value; }
 
         public void Clear() { }
 
