@@ -8,7 +8,7 @@ namespace EyeSim.OS
     /// <summary>
     /// Runs robot programs as native processes and opens the desktop's terminal.
     /// </summary>
-    public class LinuxOSHandler : IOperatingSystemHandler
+    public class LinuxOSHandler : UnixOSHandler
     {
         /// <summary>
         /// Tried in order when no terminal is set: the system's default terminal first, then
@@ -17,41 +17,7 @@ namespace EyeSim.OS
         private static readonly string[] Terminals =
             { "x-terminal-emulator", "gnome-terminal", "konsole", "xfce4-terminal", "xterm" };
 
-        /// <summary>
-        /// A .py file runs through the configured interpreter (python3 when none is set), anything
-        /// else as an executable; either way in the program's own folder.
-        /// </summary>
-        public Process LaunchProgram(string path)
-        {
-            string fullPath = Path.GetFullPath(path);
-            var startInfo = new ProcessStartInfo
-            {
-                WorkingDirectory = Path.GetDirectoryName(fullPath),
-                UseShellExecute = false
-            };
-
-            if (Path.GetExtension(fullPath).Equals(".py", StringComparison.OrdinalIgnoreCase))
-            {
-                startInfo.FileName = string.IsNullOrEmpty(Settings.PythonPath) ? "python3" : Settings.PythonPath;
-                startInfo.Arguments = $"\"{fullPath}\"";
-            }
-            else
-            {
-                startInfo.FileName = fullPath;
-            }
-
-            try
-            {
-                return Process.Start(startInfo);
-            }
-            catch (Exception e)
-            {
-                UnityEngine.Debug.LogError($"[LinuxOSHandler] Could not start '{fullPath}': {e.Message}");
-                return null;
-            }
-        }
-
-        public void OpenTerminal()
+        public override void OpenTerminal()
         {
             string terminal = Settings.TerminalPath;
             if (string.IsNullOrEmpty(terminal))

@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.IO;
 using EyeSim.Logging;
 
 namespace EyeSim.OS
@@ -9,43 +8,9 @@ namespace EyeSim.OS
     /// Runs robot programs as native processes and opens Terminal (or the configured terminal
     /// application) through `open`.
     /// </summary>
-    public class MacOSHandler : IOperatingSystemHandler
+    public class MacOSHandler : UnixOSHandler
     {
-        /// <summary>
-        /// A .py file runs through the configured interpreter (python3 when none is set), anything
-        /// else as an executable; either way in the program's own folder.
-        /// </summary>
-        public Process LaunchProgram(string path)
-        {
-            string fullPath = Path.GetFullPath(path);
-            var startInfo = new ProcessStartInfo
-            {
-                WorkingDirectory = Path.GetDirectoryName(fullPath),
-                UseShellExecute = false
-            };
-
-            if (Path.GetExtension(fullPath).Equals(".py", StringComparison.OrdinalIgnoreCase))
-            {
-                startInfo.FileName = string.IsNullOrEmpty(Settings.PythonPath) ? "python3" : Settings.PythonPath;
-                startInfo.Arguments = $"\"{fullPath}\"";
-            }
-            else
-            {
-                startInfo.FileName = fullPath;
-            }
-
-            try
-            {
-                return Process.Start(startInfo);
-            }
-            catch (Exception e)
-            {
-                UnityEngine.Debug.LogError($"[MacOSHandler] Could not start '{fullPath}': {e.Message}");
-                return null;
-            }
-        }
-
-        public void OpenTerminal()
+        public override void OpenTerminal()
         {
             string terminal = string.IsNullOrEmpty(Settings.TerminalPath) ? "Terminal" : Settings.TerminalPath;
             try
