@@ -30,9 +30,9 @@ namespace Tests
         [Fact]
         public void OrientationsRoundTripAndKeepTheYawSense()
         {
-            Quaternion eyeSim = Quaternion.Euler(10, 20, 30);
-            Quaternion engine = Convert.EyeSimToUnityOrientation(eyeSim);
-            Assert.True(Quaternion.Angle(eyeSim, Convert.UnityToEyeSimOrientation(engine)) < 0.01f);
+            Quaternion simulation = Quaternion.Euler(10, 20, 30);
+            Quaternion engine = Convert.EyeSimToUnityOrientation(simulation);
+            Assert.True(Quaternion.Angle(simulation, Convert.UnityToEyeSimOrientation(engine)) < 0.01f);
             // A counter-clockwise yaw about the simulation's z is a yaw of the opposite sign about the engine's y.
             Assert.True(Quaternion.Angle(Quaternion.Euler(0, -30, 0), Convert.EyeSimToUnityOrientation(Quaternion.Euler(0, 0, 30))) < 0.01f);
         }
