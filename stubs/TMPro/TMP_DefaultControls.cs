@@ -13,23 +13,6 @@ namespace TMPro
             public Sprite inputField;
         }
 
-        private static readonly Vector2 ThickSize = new Vector2(160f, 30f);
-        private static readonly Color TextColor = new Color(50f / 255f, 50f / 255f, 50f / 255f, 1f);
-
-        private static GameObject Element(string name, Vector2 size)
-        {
-            var go = new GameObject(name, typeof(RectTransform));
-            ((RectTransform)go.transform).sizeDelta = size;
-            return go;
-        }
-
-        private static GameObject Child(string name, GameObject parent)
-        {
-            var go = new GameObject(name, typeof(RectTransform));
-            go.transform.SetParent(parent.transform, false);
-            return go;
-        }
-
         private static RectTransform Stretch(GameObject go)
         {
             var rt = (RectTransform)go.transform;
@@ -42,8 +25,8 @@ namespace TMPro
         // "Button" (Image, Button) with a stretched child "Text (TMP)".
         public static GameObject CreateButton(Resources resources)
         {
-            var root = Element("Button", ThickSize);
-            var textObject = Child("Text (TMP)", root);
+            var root = DefaultControls.Element("Button", DefaultControls.ThickSize);
+            var textObject = DefaultControls.Child("Text (TMP)", root);
 
             var image = root.AddComponent<Image>();
             image.sprite = resources.standard;
@@ -54,7 +37,7 @@ namespace TMPro
             var text = textObject.AddComponent<TextMeshProUGUI>();
             text.text = "Button";
             text.fontSize = 24;
-            text.color = TextColor;
+            text.color = DefaultControls.TextColor;
             text.alignment = TextAlignmentOptions.Center;
             Stretch(textObject);
             return root;
@@ -63,10 +46,10 @@ namespace TMPro
         // "InputField (TMP)" (Image, TMP_InputField) with "Text Area" holding "Placeholder" and "Text".
         public static GameObject CreateInputField(Resources resources)
         {
-            var root = Element("InputField (TMP)", ThickSize);
-            var textArea = Child("Text Area", root);
-            var placeholderObject = Child("Placeholder", textArea);
-            var textObject = Child("Text", textArea);
+            var root = DefaultControls.Element("InputField (TMP)", DefaultControls.ThickSize);
+            var textArea = DefaultControls.Child("Text Area", root);
+            var placeholderObject = DefaultControls.Child("Placeholder", textArea);
+            var textObject = DefaultControls.Child("Text", textArea);
 
             var image = root.AddComponent<Image>();
             image.sprite = resources.inputField;
@@ -82,7 +65,7 @@ namespace TMPro
             text.text = "";
             text.fontSize = 14;
             text.enableWordWrapping = false;
-            text.color = TextColor;
+            text.color = DefaultControls.TextColor;
             Stretch(textObject);
 
             var placeholder = placeholderObject.AddComponent<TextMeshProUGUI>();
@@ -90,7 +73,7 @@ namespace TMPro
             placeholder.fontSize = 14;
             placeholder.fontStyle = FontStyles.Italic;
             placeholder.enableWordWrapping = false;
-            var faded = TextColor;
+            var faded = DefaultControls.TextColor;
             faded.a *= 0.5f;
             placeholder.color = faded;
             Stretch(placeholderObject);

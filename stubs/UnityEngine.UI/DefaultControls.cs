@@ -12,18 +12,18 @@ namespace UnityEngine.UI
             public Sprite checkmark;
         }
 
-        private static readonly Vector2 ThickSize = new Vector2(160f, 30f);
+        internal static readonly Vector2 ThickSize = new Vector2(160f, 30f);
         private static readonly Vector2 ThinSize = new Vector2(160f, 20f);
-        private static readonly Color TextColor = new Color(50f / 255f, 50f / 255f, 50f / 255f, 1f);
+        internal static readonly Color TextColor = new Color(50f / 255f, 50f / 255f, 50f / 255f, 1f);
 
-        private static GameObject Element(string name, Vector2 size)
+        internal static GameObject Element(string name, Vector2 size)
         {
             var go = new GameObject(name, typeof(RectTransform));
             ((RectTransform)go.transform).sizeDelta = size;
             return go;
         }
 
-        private static GameObject Child(string name, GameObject parent)
+        internal static GameObject Child(string name, GameObject parent)
         {
             var go = new GameObject(name, typeof(RectTransform));
             go.transform.SetParent(parent.transform, false);
