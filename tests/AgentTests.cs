@@ -1,6 +1,9 @@
 using System;
+using System.Linq;
+using System.Reflection;
 using EyeSim.ML;
 using EyeSim.Robots;
+using EyeSim.World;
 using StandIn;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -41,6 +44,37 @@ namespace Tests
                 float heading = robot.transform.eulerAngles.y;
                 HoldFor(Key.RightArrow, 50);
                 Assert.InRange(Mathf.DeltaAngle(heading, robot.transform.eulerAngles.y), 30f, 61f);   // clockwise
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(agent);
+            }
+        }
+
+        // The stand-in raises no collisions, so the test tells the agent of the wall it drives into, as the engine would.
+        [Fact]
+        public void S4TrackAgentEndsItsEpisodeOnAWall()
+        {
+            const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+            Robot robot = ProgramClient.LoadSim("camera.sim")[0];
+            robot.transform.position = new Vector3(robot.transform.position.x, robot.transform.position.y, 1.8f);
+            S4TrackAgent agent = robot.gameObject.AddComponent<S4TrackAgent>();
+            try
+            {
+                typeof(S4TrackAgent).GetField("ignoreLineDuringTesting", Private).SetValue(agent, true);
+                FieldInfo episodes = typeof(S4TrackAgent).GetField("episodeCount", Private);
+                Collider body = robot.GetComponent<Collider>();
+                Collider wall = UnityEngine.Object.FindObjectsByType<Wall>(FindObjectsSortMode.None)
+                    .Select(w => w.GetComponent<Collider>()).OrderBy(c => c.bounds.center.z).Last();   // ahead, at y = 2000
+                InputSimulation.Hold(Key.UpArrow);
+                Scene.StepUntil(() => body.bounds.max.z >= wall.bounds.min.z);
+                InputSimulation.Release(Key.UpArrow);
+                Assert.Equal(1, episodes.GetValue(agent));
+
+                Collision collision = new Collision();
+                typeof(Collision).GetProperty("collider").SetValue(collision, wall);
+                typeof(S4TrackAgent).GetMethod("OnCollisionEnter", Private).Invoke(agent, new object[] { collision });
+                Assert.Equal(2, episodes.GetValue(agent));
             }
             finally
             {

@@ -79,7 +79,18 @@ namespace Tests
             CommandValueDisplay row = window.GetComponentsInChildren<CommandValueDisplay>().Last();
             Assert.Equal("VWSetSpeed", row.transform.Find("Name").GetComponent<TMP_Text>().text);
 
-            window.Close();
+            // Each inspector's close button closes its own window; a double click opens it again.
+            Robot[] two = ProgramClient.LoadSim("two.sim").ToArray();
+            foreach (Robot each in two) each.OnPointerClick(Click(2));
+            Player.Step(1, Scene.Frame);
+            RobotInspectorWindow first = RobotInspectorWindow.robotInspectorWindows[two[0]];
+            first.transform.Find("TitleBar/Close").GetComponent<Button>().onClick.Invoke();
+            Assert.False(first.gameObject.activeSelf);
+            Assert.True(RobotInspectorWindow.robotInspectorWindows[two[1]].gameObject.activeSelf);
+            two[0].OnPointerClick(Click(2));
+            Player.Step(1, Scene.Frame);
+            Assert.True(first.gameObject.activeSelf);
+            foreach (Robot each in two) RobotInspectorWindow.robotInspectorWindows[each].Close();
         }
     }
 }

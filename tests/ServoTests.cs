@@ -30,6 +30,10 @@ namespace Tests
             Assert.Equal(-90f, arm.GetComponentInChildren<RevoluteComponent>().currentAngle, 2);
             Assert.True(Vector3.Distance(new Vector3(0.5f, 0.06f, 0.4f), gripper.position) < 0.01f, gripper.position.ToString());
             Assert.True(Vector3.Distance(gripper.position + held, crate.position) < 1e-3f, crate.position.ToString());
+            // TestArm had no command: its joints keep the start angle and extension that arm.json gives.
+            Robot jsonArm = Object.FindObjectsByType<Robot>(FindObjectsSortMode.None).Single(r => r.name.StartsWith("TestArm"));
+            Assert.Equal(30f, jsonArm.GetComponentInChildren<RevoluteComponent>().currentAngle, 2);
+            Assert.Equal(0.01f, jsonArm.GetComponentInChildren<PrismaticComponent>().currentExtension, 4);
 
             program.Send('s', Int(9), Int(0));     // open: the crate stays where it was put down
             program.Send('S', Int(2), Int(-10), Int(10));   // SERVORange: 0..255 now spans -10..10 degrees

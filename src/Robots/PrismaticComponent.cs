@@ -16,7 +16,7 @@ namespace EyeSim.Robots
         /// Extension is in metres and is added on top of baseArmLength.
         /// </summary>
         public float currentExtension;
-        private float targetExtension;
+        [SerializeField] private float targetExtension;
 
         [SerializeField] private Transform armVisual;
         [SerializeField] private Transform jointAnchor;

@@ -17,7 +17,7 @@ namespace EyeSim.Robots
         public static float SpeedScale = 1f;
 
         public float currentAngle;
-        private float targetAngle;
+        [SerializeField] private float targetAngle;
 
         [SerializeField] private Vector3 rotationAxis;
         [SerializeField] private Transform jointAnchor; // The transform moving rotationally
