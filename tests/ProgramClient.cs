@@ -4,8 +4,10 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using EyeSim;
 using EyeSim.Import;
+using EyeSim.Networking;
 using EyeSim.Robots;
 using StandIn;
 using Xunit;
@@ -70,7 +72,12 @@ namespace Tests
         internal void Send(char opcode, params byte[][] args)
         {
             byte[] data = new[] { (byte)opcode }.Concat(args.SelectMany(a => a)).ToArray();
+            int queued = Server.Instance.MessageQueue.Count;
             stream.Write(Header(1, data.Length).Concat(data).ToArray());
+            // The server reads on its own thread: wait, running no frame, until it has queued the
+            // command, so that the frames between two commands don't depend on the machine. A
+            // paused simulation may leave it unread, and the wait then gives up.
+            SpinWait.SpinUntil(() => Server.Instance.MessageQueue.Count > queued, 2000);
         }
 
         internal (int type, byte[] data) Receive(int maxFrames = 500)
