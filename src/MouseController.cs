@@ -93,6 +93,21 @@ namespace EyeSim
             SetCameraControls(true);
         }
 
+        private static readonly Plane Floor = new Plane(Vector3.up, Vector3.zero);
+
+        /// <summary>The point on the floor under the cursor, as seen through the camera.</summary>
+        public static bool TryCursorOnFloor(Camera camera, out Vector3 point)
+        {
+            Ray ray = camera.ScreenPointToRay(Input.mousePosition);
+            if (Floor.Raycast(ray, out float enter))
+            {
+                point = ray.GetPoint(enter);
+                return true;
+            }
+            point = default;
+            return false;
+        }
+
         private static void SetCameraControls(bool enabled)
         {
             if (CameraController.Instance != null) CameraController.Instance.enabled = enabled;

@@ -11,8 +11,6 @@ namespace EyeSim.Interactions
     /// </summary>
     public class PlaceNewShapeInteraction : IMouseInteraction
     {
-        private static readonly Plane Floor = new Plane(Vector3.up, Vector3.zero);
-
         private readonly Shape shape;
         // Height of the shape's origin above its lowest point, so it stands on the floor.
         private float baseHeight;
@@ -36,12 +34,12 @@ namespace EyeSim.Interactions
 
         public void Update()
         {
-            if (TryCursorOnFloor(out Vector3 point)) shape.transform.position = point + Vector3.up * baseHeight;
+            if (MouseController.TryCursorOnFloor(camera, out Vector3 point)) shape.transform.position = point + Vector3.up * baseHeight;
         }
 
         public bool Click()
         {
-            if (!TryCursorOnFloor(out Vector3 point)) return false;
+            if (!MouseController.TryCursorOnFloor(camera, out Vector3 point)) return false;
             shape.transform.position = point + Vector3.up * baseHeight;
             CommandManager.Dispatch(new AddNewShapeCommand(shape));
             onComplete?.Invoke();
@@ -52,18 +50,6 @@ namespace EyeSim.Interactions
         {
             UnityEngine.Object.Destroy(shape.gameObject);
             onCancel?.Invoke();
-        }
-
-        private bool TryCursorOnFloor(out Vector3 point)
-        {
-            Ray ray = camera.ScreenPointToRay(Input.mousePosition);
-            if (Floor.Raycast(ray, out float enter))
-            {
-                point = ray.GetPoint(enter);
-                return true;
-            }
-            point = default;
-            return false;
         }
 
         public bool hasUpdate => true;

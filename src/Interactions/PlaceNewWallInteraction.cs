@@ -12,8 +12,6 @@ namespace EyeSim.Interactions
     /// </summary>
     public class PlaceNewWallInteraction : IMouseInteraction
     {
-        private static readonly Plane Floor = new Plane(Vector3.up, Vector3.zero);
-
         private readonly Wall wall;
         private bool startPlaced;
         private Vector3 startPoint;
@@ -30,7 +28,7 @@ namespace EyeSim.Interactions
 
         public void Update()
         {
-            if (!TryCursorOnFloor(out Vector3 point)) return;
+            if (!MouseController.TryCursorOnFloor(camera, out Vector3 point)) return;
             if (startPlaced)
             {
                 wall.SetEndPoint(point);
@@ -46,7 +44,7 @@ namespace EyeSim.Interactions
 
         public bool Click()
         {
-            if (!TryCursorOnFloor(out Vector3 point)) return false;
+            if (!MouseController.TryCursorOnFloor(camera, out Vector3 point)) return false;
             if (!startPlaced)
             {
                 startPlaced = true;
@@ -68,18 +66,6 @@ namespace EyeSim.Interactions
         {
             UnityEngine.Object.Destroy(wall.gameObject);
             onCancel?.Invoke();
-        }
-
-        private bool TryCursorOnFloor(out Vector3 point)
-        {
-            Ray ray = camera.ScreenPointToRay(Input.mousePosition);
-            if (Floor.Raycast(ray, out float enter))
-            {
-                point = ray.GetPoint(enter);
-                return true;
-            }
-            point = default;
-            return false;
         }
 
         public bool hasUpdate => true;
