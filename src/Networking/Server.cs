@@ -73,8 +73,9 @@ namespace EyeSim.Networking
             }
             catch (SocketException)
             {
-                // The update thread still starts and calls Pending on this listener, which was
-                // never started.
+                // The update thread still starts, for the CLI listener, and skips this one, which
+                // was never started.
+                tcpListener = null;
                 Notifier.Instance.Error("Unable to start server: Socket in use");
                 Logger.Error("Unable to start server: Socket in use");
             }
@@ -88,11 +89,12 @@ namespace EyeSim.Networking
             }
             catch (SocketException)
             {
+                cliListener = null;
                 Logger.Error("Unable to start CLI listener: Socket in use");
             }
 
             // Accepting and polling run on their own thread so the caller of Start is not blocked.
-            listenerThread = new Thread(Update);
+            listenerThread = new Thread(() => Update().Wait());
             listenerThread.Start();
         }
 
@@ -101,9 +103,14 @@ namespace EyeSim.Networking
         /// </summary>
         public void Broadcast(Packet p)
         {
-            foreach (ControlClient client in clients)
+            lock (clients)
             {
-                WritePacket(client, p);
+                foreach (ControlClient client in clients)
+                {
+                    // A client that has gone does not keep the packet from the others.
+                    try { WritePacket(client, p); }
+                    catch (Exception) { }
+                }
             }
         }
 
@@ -115,7 +122,7 @@ namespace EyeSim.Networking
                 // Join waits for the loop to see listening == false, which can take up to one 200
                 // ms delay.
                 listenerThread.Join();
-                tcpListener.Stop();
+                tcpListener?.Stop();
                 cliListener?.Stop();
             }
         }
@@ -123,12 +130,12 @@ namespace EyeSim.Networking
         /// <summary>
         /// Async update loop. Listens for connections, polls packet buffers from connected robots.
         /// </summary>
-        public async void Update()
+        public async Task Update()
         {
             while (listening)
             {
                 // Check for new connections
-                if (tcpListener.Pending())
+                if (tcpListener != null && tcpListener.Pending())
                 {
                     TcpClient client = await tcpListener.AcceptTcpClientAsync();
                     ResolveConnection(client);
@@ -229,6 +236,10 @@ namespace EyeSim.Networking
             {
             }
 
+            // The connection has ended: release its socket and send it nothing more.
+            controlClient.tcpClient.Close();
+            lock (clients) clients.Remove(controlClient);
+
             // Add the robot that disconnect to the queue for removal
             if(controlClient.robot != null)
             {
@@ -259,7 +270,7 @@ namespace EyeSim.Networking
         private void AcceptConnection(ControlClient client)
         {
             // Accept connection, ready simulation
-            clients.Add(client);
+            lock (clients) clients.Add(client);
             // Handshake must be written before Ready, and both before the reader thread starts.
             WritePacket(client, Packet.Handshake);
             WritePacket(client, Packet.Ready);
@@ -275,6 +286,7 @@ namespace EyeSim.Networking
         private void RejectConnection(TcpClient client)
         {
             WritePacket(client, Packet.Reject);
+            client.Close();
         }
 
         private void Flush(NetworkStream stream)
@@ -315,30 +327,33 @@ namespace EyeSim.Networking
 
         private void SendKeyPacket(Packet packet, Robot robot)
         {
-            // Iterating backwards lets RemoveAt drop dead clients without skipping the next entry.
-            for (int i = clients.Count - 1; i >= 0; i--)
+            lock (clients)
             {
-                ControlClient client = clients[i];
-                if (client == null || client.tcpClient == null || !client.tcpClient.Connected)
+                // Iterating backwards lets RemoveAt drop dead clients without skipping the next entry.
+                for (int i = clients.Count - 1; i >= 0; i--)
                 {
-                    clients.RemoveAt(i);
-                    continue;
-                }
+                    ControlClient client = clients[i];
+                    if (client == null || client.tcpClient == null || !client.tcpClient.Connected)
+                    {
+                        clients.RemoveAt(i);
+                        continue;
+                    }
 
-                // A null robot means broadcast; otherwise only clients bound to that robot receive
-                // the packet.
-                if (robot != null && client.robot != robot)
-                {
-                    continue;
-                }
+                    // A null robot means broadcast; otherwise only clients bound to that robot receive
+                    // the packet.
+                    if (robot != null && client.robot != robot)
+                    {
+                        continue;
+                    }
 
-                try
-                {
-                    WritePacket(client, packet);
-                }
-                catch (Exception)
-                {
-                    clients.RemoveAt(i);
+                    try
+                    {
+                        WritePacket(client, packet);
+                    }
+                    catch (Exception)
+                    {
+                        clients.RemoveAt(i);
+                    }
                 }
             }
         }
@@ -359,21 +374,24 @@ namespace EyeSim.Networking
 
             Packet packet = new Packet(17, 8, data);
 
-            for (int i = clients.Count - 1; i >= 0; i--)
+            lock (clients)
             {
-                ControlClient client = clients[i];
-                if (client == null || client.tcpClient == null || !client.tcpClient.Connected)
+                for (int i = clients.Count - 1; i >= 0; i--)
                 {
-                    clients.RemoveAt(i);
-                    continue;
-                }
-                try
-                {
-                    WritePacket(client, packet);
-                }
-                catch
-                {
-                    clients.RemoveAt(i);
+                    ControlClient client = clients[i];
+                    if (client == null || client.tcpClient == null || !client.tcpClient.Connected)
+                    {
+                        clients.RemoveAt(i);
+                        continue;
+                    }
+                    try
+                    {
+                        WritePacket(client, packet);
+                    }
+                    catch
+                    {
+                        clients.RemoveAt(i);
+                    }
                 }
             }
         }

@@ -705,7 +705,7 @@ namespace EyeSim.API.RoBIOS
                 public override void Execute()
                 {
                     base.Execute();
-                    var lidar = robot.GetComponentInChildren<LidarController>(true);
+                    var lidar = robot != null ? robot.GetComponentInChildren<LidarController>(true) : null;
                     if (lidar == null)
                     {
                         // The client blocks on the reply, so answer with an empty scan.
