@@ -103,7 +103,8 @@ namespace EyeSim.Gizmos
 
         public Line(Line other) : base(other)
         {
-
+            vector = other.vector;
+            Axis = other.Axis;
         }
 
         /// <summary>
