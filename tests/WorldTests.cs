@@ -22,6 +22,10 @@ namespace Tests
             Assert.Contains("360 360 360 720", Lines(world));     // the | inside the middle row
             Assert.Contains("360 360 720 360", Lines(world));     // the _ under the middle row's middle cell
             AssertFloor(world, 1080, 1080);
+            // Its spawn label keeps its case: lowercase is a spawn point, uppercase a goal.
+            MazeImporter maze = new MazeImporter(TestSetup.DataFile("Sim/maze.maz"));
+            maze.LoadMaze().Destroy();
+            Assert.Equal('a', maze.SpawnPoints.Single().Label);
 
             // A .wld world: the floor and walls it lists, with the size and colour given.
             ImportWrapper.ImportSim(TestSetup.DataFile("Sim/room.sim"));

@@ -137,7 +137,7 @@ namespace EyeSim.Import
                         float cz = (j + 0.5f) * size;
                         SpawnPoints.Add(new MazeSpawnPoint
                         {
-                            Label = char.ToUpper(cell),
+                            Label = cell,
                             Position = new Vector3(cx, 0f, cz)
                         });
 
