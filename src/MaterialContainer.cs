@@ -46,10 +46,10 @@ namespace EyeSim
         }
 
         /// <summary>
-        /// The finalizer runs on the GC thread. Calling Unity's Object.Destroy from there is not on
-        /// the main thread.
+        /// Destroys the renderer's own copies of its materials. Called when the object is destroyed,
+        /// on the main thread, as Object.Destroy must be.
         /// </summary>
-        ~MaterialContainer()
+        public void Release()
         {
             foreach (var mat in materials)
             {

@@ -201,6 +201,11 @@ namespace EyeSim
             }
         }
 
+        private void OnDestroy()
+        {
+            materials?.ForEach(m => m.Release());
+        }
+
         private void SetDefaultPhysics()
         {
             foreach (PhysicsContainer pc in physics) pc.SetDefault();

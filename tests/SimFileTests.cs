@@ -39,11 +39,16 @@ namespace Tests
                 });
                 Assert.Equal((2f, 2f, 0.5f), (RevoluteComponent.SpeedScale, UR5Drive.RevoluteSpeedScale, PrismaticComponent.SpeedScale));
 
-                // Reset environment loads the open sim again, so a moved robot is back in its place.
+                // Reset environment loads the open sim again, so a moved robot is back in its place;
+                // the robot it replaces takes its own copies of its materials with it.
+                Robot replaced = robots[0];
+                Material paint = replaced.GetComponentInChildren<MeshRenderer>().sharedMaterial;
                 robots[0].transform.position = new Vector3(1.5f, 0f, 1.5f);
                 Ui.Click(Menu + "Reset Environment");
                 Player.Step(1, Scene.Frame);
                 AssertPlaced(ObjectManager.Instance.GetAllRobots()[0], 180, 900, 90);
+                Player.Step(1, Scene.Frame);   // what a destroyed object destroys goes a frame later
+                Assert.True(replaced == null && paint == null);
 
                 // With no sim open, it loads the default sim: the default world's four walls, no robots.
                 ImportWrapper.ForgetCurrentSim();
