@@ -111,7 +111,7 @@ namespace EyeSim
             try
             {
                 var arguments = parser.GetArguments("scale");
-                if (float.TryParse(arguments.Values[1], out var scale))
+                if (Parse.TryFloat(arguments.Values[1], out var scale))
                 {
                     // Multiplies the existing scale rather than replacing it, so the model's
                     // loaded scale is kept. E.g. loaded (2,2,2) with scale 0.5 gives (1,1,1).
@@ -205,7 +205,7 @@ namespace EyeSim
                 // scaled in SetScale. An unparsable scale falls back to 1 here, while SetScale
                 // raises an error for it.
                 if (parser.TryGetArguments("scale", out var scalearg) && scalearg.Values.Length > 1 &&
-                    float.TryParse(scalearg.Values[1], out float sc))
+                    Parse.TryFloat(scalearg.Values[1], out float sc))
                     scale = sc;
                 var collid = parser.GetArgumentsList("collider");
 

@@ -38,6 +38,14 @@ namespace Tests
             Assert.Equal(3f, body.mass);
             Assert.True(body.centerOfMass == new Vector3(0f, 0.1f, 0f));
             Assert.True(body.isKinematic && post.CompareTag("Immovable"));   // fixed
+
+            // A decimal scale reads the same where the locale writes decimals with a comma.
+            string half = Path.Combine(Path.GetDirectoryName(sim), "half.esObj");
+            File.WriteAllText(half, $"name Half\nmodel {TestSetup.DataFile("Sim/cube.obj")}\nscale 0.5\ncollider box 0 50 0 100 100 100\n");
+            TestSetup.WithDecimalComma(() => ImportWrapper.ImportInanimateObject(half));
+            InanimateObject halfPrefab = ObjectManager.Instance.InanimateObjectPrefabs[^1];
+            Assert.True(halfPrefab.GetComponentInChildren<MeshFilter>(true).transform.parent.localScale == Vector3.one * 0.5f);
+            Assert.True(halfPrefab.GetComponent<BoxCollider>().size == Vector3.one * 0.05f);
         }
     }
 }

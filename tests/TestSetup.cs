@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Runtime.CompilerServices;
 using Xunit;
@@ -17,5 +18,14 @@ namespace Tests
                 Path.Combine(Path.GetTempPath(), "sim-tests-" + Guid.NewGuid().ToString("N")));
 
         internal static string DataFile(string name) => Path.Combine(AppContext.BaseDirectory, "Data", name);
+
+        // Runs the action as on a machine whose locale writes decimals with a comma.
+        internal static void WithDecimalComma(Action action)
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try { action(); }
+            finally { CultureInfo.CurrentCulture = culture; }
+        }
     }
 }
