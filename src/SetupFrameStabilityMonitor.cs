@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 
@@ -76,10 +77,10 @@ public class SetupFrameStabilityMonitor : MonoBehaviour {
 
         detailWriter.WriteLine(
             frameIndex.ToString() + "," +
-            elapsed.ToString("F4") + "," +
-            deltaMs.ToString("F4") + "," +
-            fps.ToString("F4") + "," +
-            rollingFps.ToString("F4") + "," +
+            elapsed.ToString("F4", CultureInfo.InvariantCulture) + "," +
+            deltaMs.ToString("F4", CultureInfo.InvariantCulture) + "," +
+            fps.ToString("F4", CultureInfo.InvariantCulture) + "," +
+            rollingFps.ToString("F4", CultureInfo.InvariantCulture) + "," +
             hitch.ToString() + "," +
             Escape(nextEvent));
 
@@ -165,17 +166,17 @@ public class SetupFrameStabilityMonitor : MonoBehaviour {
         using (StreamWriter writer = new StreamWriter(summaryPath)) {
             writer.WriteLine("metric,value");
             writer.WriteLine("run_label," + Escape(runLabel));
-            writer.WriteLine("duration_s," + duration.ToString("F4"));
+            writer.WriteLine("duration_s," + duration.ToString("F4", CultureInfo.InvariantCulture));
             writer.WriteLine("frames," + frameTimesMs.Count.ToString());
-            writer.WriteLine("mean_delta_ms," + meanMs.ToString("F4"));
-            writer.WriteLine("mean_fps," + (1000f / meanMs).ToString("F4"));
-            writer.WriteLine("p50_delta_ms," + p50.ToString("F4"));
-            writer.WriteLine("p95_delta_ms," + p95.ToString("F4"));
-            writer.WriteLine("p99_delta_ms," + p99.ToString("F4"));
-            writer.WriteLine("max_delta_ms," + maxMs.ToString("F4"));
-            writer.WriteLine("hitch_threshold_ms," + hitchThresholdMs.ToString("F4"));
+            writer.WriteLine("mean_delta_ms," + meanMs.ToString("F4", CultureInfo.InvariantCulture));
+            writer.WriteLine("mean_fps," + (1000f / meanMs).ToString("F4", CultureInfo.InvariantCulture));
+            writer.WriteLine("p50_delta_ms," + p50.ToString("F4", CultureInfo.InvariantCulture));
+            writer.WriteLine("p95_delta_ms," + p95.ToString("F4", CultureInfo.InvariantCulture));
+            writer.WriteLine("p99_delta_ms," + p99.ToString("F4", CultureInfo.InvariantCulture));
+            writer.WriteLine("max_delta_ms," + maxMs.ToString("F4", CultureInfo.InvariantCulture));
+            writer.WriteLine("hitch_threshold_ms," + hitchThresholdMs.ToString("F4", CultureInfo.InvariantCulture));
             writer.WriteLine("hitch_count," + hitchCount.ToString());
-            writer.WriteLine("hitch_percent," + (100f * hitchCount / frameTimesMs.Count).ToString("F4"));
+            writer.WriteLine("hitch_percent," + (100f * hitchCount / frameTimesMs.Count).ToString("F4", CultureInfo.InvariantCulture));
             writer.WriteLine("detail_csv," + Escape(detailPath));
         }
     }

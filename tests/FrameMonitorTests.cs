@@ -19,13 +19,17 @@ namespace Tests
             monitor.runLabel = "marks test";
             host.SetActive(true);
 
-            Player.Step(2, Scene.Frame);
-            InputSimulation.Press(Key.Digit1);
-            Player.Step(1, Scene.Frame);
-            Player.Step(1, 0.08f);            // a hitch
-            InputSimulation.Press(Key.Digit0);
-            Player.Step(1, Scene.Frame);
-            Object.DestroyImmediate(host);
+            // Where the locale writes decimals with a comma, the files still hold points.
+            TestSetup.WithDecimalComma(() =>
+            {
+                Player.Step(2, Scene.Frame);
+                InputSimulation.Press(Key.Digit1);
+                Player.Step(1, Scene.Frame);
+                Player.Step(1, 0.08f);            // a hitch
+                InputSimulation.Press(Key.Digit0);
+                Player.Step(1, Scene.Frame);
+                Object.DestroyImmediate(host);
+            });
 
             string folder = Application.persistentDataPath;
             string[] detail = File.ReadAllLines(Directory.GetFiles(folder, "setup_frame_times_marks_test_*.csv").Single());
