@@ -33,7 +33,6 @@ namespace EyeSim
         private const float SampleSpacing = 0.01f;
         private const int MinSamplesPerAxis = 3;
         private const int MaxSamplesPerAxis = 24;
-        private const float CastHeadroom = 5f;
 
         /* Object Properties */
         public bool isMoveable => isPlaced && !isLocked;
@@ -308,8 +307,9 @@ namespace EyeSim
             Quaternion yaw = Quaternion.Euler(0f, transform.eulerAngles.y, 0f);
             // Without an ObjectManager the mask is 0, so ~0 lets every layer support the object.
             int ignoreWalls = ObjectManager.Instance != null ? ObjectManager.Instance.IgnorePlacementCollision.value : 0;
-            // The ray starts above both the cursor point and the transform itself.
-            float rayTop = Mathf.Max(cursorGroundPoint.y, transform.position.y) + CastHeadroom;
+            // The ray starts just above the cursor point, so a surface overhead, such as a table
+            // over the cursor, is not taken for a support.
+            float rayTop = cursorGroundPoint.y + PlacementClearance;
             float support = float.NegativeInfinity;
             foreach (BasePoint point in basePoints)
             {

@@ -97,15 +97,22 @@ namespace Tests
             Ui.Click("Toolbar/Reset camera");
             Robot robot = ObjectManager.Instance.GetAllRobots().Single();
             Vector3 start = robot.transform.position;
+            // A table top whose near edge overhangs the floor that the cursor points at.
+            GameObject table = GameObject.CreatePrimitive(PrimitiveType.Cube);
+            table.transform.localScale = new Vector3(0.6f, 0.02f, 0.6f);
+            table.transform.position = new Vector3(1.2f, 0.4f, 1.25f);
 
             PointAt(start);
             InputSimulation.HoldMouseButton(0);
             robot.OnBeginDrag(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left });
             PointAt(new Vector3(1.2f, 0f, 1f));
+            Vector3 dragged = robot.transform.position;
             InputSimulation.Press(Key.Escape);
             Player.Step(1, Scene.Frame);
             InputSimulation.ReleaseMouseButton(0);
             Player.Step(2, Scene.Frame);
+            Object.Destroy(table);
+            Assert.True(dragged.y < 0.1f, $"on the table, at {dragged}");
             Assert.Equal(start, robot.transform.position);
 
             int walls = WorldManager.Instance.Environment.walls.Count;
