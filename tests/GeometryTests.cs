@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using EyeSim;
+using EyeSim.Gizmos;
 using UnityEngine;
 using Xunit;
 
@@ -25,6 +27,17 @@ namespace Tests
         public void BetweenMeasuresTheDetourThroughThePoint(float x, float y, double threshold, bool between)
         {
             Assert.Equal(between, Geometry.Between(new Vector2(x, y), new Vector2(0, 0), new Vector2(10, 0), threshold));
+        }
+
+        [Fact]
+        public void AScaledGizmoShapeIsDrawnScaledEvenAtScaleOneAtTheOrigin()
+        {
+            Quad quad = Quad.XZ * 0.25;
+            quad.UpdatePosition(1, Vector3.zero);
+            Assert.Equal(new Vector3(0.25f, 0f, 0.25f), quad.vertices[2]);
+            Line line = new Line(new List<Vector3> { Vector3.zero, Vector3.up }) * 2;
+            line.UpdatePosition(1, Vector3.zero);
+            Assert.Equal(new Vector3(0f, 2f, 0f), line.vertices[1]);
         }
     }
 }

@@ -38,8 +38,8 @@ namespace EyeSim.Gizmos
     {
         public readonly List<Vector3> baseVertices;
         public List<Vector3> vertices { get; private set; }
-        private float scale;
-        private Vector3 offset;
+        protected float scale;
+        protected Vector3 offset;
 
         protected GeometricShape()
         {
@@ -121,6 +121,8 @@ namespace EyeSim.Gizmos
             // returns the same instance.
             axis.baseVertices[0] *= (float)factor;
             axis.baseVertices[1] *= (float)factor;
+            axis.vertices[0] = axis.offset + (axis.baseVertices[0] * axis.scale);
+            axis.vertices[1] = axis.offset + (axis.baseVertices[1] * axis.scale);
             return axis;
         }
     }
@@ -176,6 +178,7 @@ namespace EyeSim.Gizmos
             for (var i = 0; i < quad.baseVertices.Count; i++)
             {
                 newQuad.baseVertices[i] *= (float)factor;
+                newQuad.vertices[i] = newQuad.offset + (newQuad.baseVertices[i] * newQuad.scale);
             }
 
             return newQuad;
