@@ -26,6 +26,12 @@ namespace Tests
             MazeImporter maze = new MazeImporter(TestSetup.DataFile("Sim/maze.maz"));
             maze.LoadMaze().Destroy();
             Assert.Equal('a', maze.SpawnPoints.Single().Label);
+            // A decimal cell size reads the same where the locale writes decimals with a comma.
+            string small = Path.Combine(Directory.CreateTempSubdirectory().FullName, "small.maz");
+            File.WriteAllText(small, " _\n|_|\n200.4\n");
+            TestSetup.WithDecimalComma(() => world = new MazeImporter(small).LoadMaze());
+            world.Destroy();
+            AssertFloor(world, 200, 200);
 
             // A .wld world: the floor and walls it lists, with the size and colour given.
             ImportWrapper.ImportSim(TestSetup.DataFile("Sim/room.sim"));

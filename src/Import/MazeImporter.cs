@@ -51,7 +51,7 @@ namespace EyeSim.Import
             string lastLine = lines[lines.Length - 1].Trim();
             // Example: a last line of "500" gives 0.5 m cells; a line that does not parse, or zero
             // or below, stays part of the maze.
-            if (float.TryParse(lastLine, out float parsed) && parsed > 0f)
+            if (Parse.TryFloat(lastLine, out float parsed) && parsed > 0f)
             {
                 cellSize = parsed;
                 mazeLines = new string[lines.Length - 1];
