@@ -46,6 +46,7 @@ namespace EyeSim.Logging
                 capturedErrors = 0;
                 Logger.OnLogMessage += CaptureInfo;
                 Logger.OnVerboseMessage += CaptureInfo;
+                Logger.OnSuccessMessage += CaptureInfo;
                 Logger.OnWarnMessage += CaptureWarning;
                 Logger.OnErrorMessage += CaptureError;
                 // Also listens to the Unity console so errors logged directly with Debug.LogError
@@ -72,6 +73,7 @@ namespace EyeSim.Logging
             {
                 Logger.OnLogMessage -= CaptureInfo;
                 Logger.OnVerboseMessage -= CaptureInfo;
+                Logger.OnSuccessMessage -= CaptureInfo;
                 Logger.OnWarnMessage -= CaptureWarning;
                 Logger.OnErrorMessage -= CaptureError;
                 Application.logMessageReceived -= CaptureUnityLog;
