@@ -85,7 +85,7 @@ namespace EyeSim
             }
 
             Bounds bounds = new Bounds();
-            foreach (Mesh mesh in GetComponentsInChildren<MeshFilter>().Select(meshFilter => meshFilter.mesh))
+            foreach (Mesh mesh in GetComponentsInChildren<MeshFilter>().Select(meshFilter => meshFilter.sharedMesh))
             {
                 bounds.Encapsulate(mesh.bounds);
             }
