@@ -161,6 +161,7 @@ public class LCDCanvasTest : MonoBehaviour
         FreeSlot(_slot);
         _slot = -1;
         if (_highlighted == this) _highlighted = null;
+        if (tex != null) Object.Destroy(tex);
     }
 
     // Records the parent rect of a top menu bar button.
@@ -705,6 +706,7 @@ public class LCDCanvasTest : MonoBehaviour
 
     private void InitializeLCD()
     {
+        if (tex != null) Object.Destroy(tex);
         tex = new Texture2D(W, H, TextureFormat.RGBA32, false);
         tex.filterMode = FilterMode.Point;
         tex.wrapMode = TextureWrapMode.Clamp;
