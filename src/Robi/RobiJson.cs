@@ -55,6 +55,9 @@ namespace EyeSim.Robi
             return target;
         }
 
+        // Writing takes the default path, which writes the concrete type and its "type" member.
+        public override bool CanWrite => false;
+
         public override void WriteJson(JsonWriter writer, DriveDTO value, JsonSerializer serializer)
         {
             serializer.Serialize(writer, value);
@@ -81,6 +84,8 @@ namespace EyeSim.Robi
             return target;
         }
 
+        public override bool CanWrite => false;
+
         public override void WriteJson(JsonWriter writer, SensorDTO value, JsonSerializer serializer)
         {
             serializer.Serialize(writer, value);
@@ -105,6 +110,8 @@ namespace EyeSim.Robi
             serializer.Populate(obj.CreateReader(), target);
             return target;
         }
+
+        public override bool CanWrite => false;
 
         public override void WriteJson(JsonWriter writer, JointDTO value, JsonSerializer serializer)
         {
@@ -131,6 +138,8 @@ namespace EyeSim.Robi
             serializer.Populate(obj.CreateReader(), target);
             return target;
         }
+
+        public override bool CanWrite => false;
 
         public override void WriteJson(JsonWriter writer, ColliderDTO value, JsonSerializer serializer)
         {
