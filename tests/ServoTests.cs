@@ -45,7 +45,26 @@ namespace Tests
             Assert.Equal(putDown, crate.position);
         }
 
-        // Servo numbers are 1-based: a text arm has four per limb and the gripper after them, a JSON arm one per joint.
+        [Fact]
+        public void TheJsonArmsGripperIsTheServoAfterItsJoints()
+        {
+            Robot arm = Arm("TestArm");
+            Transform gripper = arm.GetComponentsInChildren<Transform>().Single(t => t.name == "Gripper_Grip");
+            Transform crate = Object.FindObjectsByType<InanimateObject>(FindObjectsSortMode.None).Single().transform;
+            crate.position = gripper.position;
+            Vector3 start = gripper.position;
+
+            using ProgramClient program = ConnectTo(arm);
+            program.Send('s', Int(3), Int(255));   // close the gripper on the crate
+            program.Send('s', Int(2), Int(255));   // extend the slide from 10 to 50 mm
+            Scene.StepUntil(() => arm.ExecutedCommands.Count == 2);
+            Player.Step(150, Scene.Frame);
+            Assert.True(Vector3.Distance(start + new Vector3(0f, 0.04f, 0f), gripper.position) < 1e-3f, gripper.position.ToString());
+            Assert.True(Vector3.Distance(gripper.position, crate.position) < 1e-3f, crate.position.ToString());
+        }
+
+        // Servo numbers are 1-based: a text arm has four per limb and the gripper after them, a JSON arm one per joint
+        // and the gripper after them.
         [Theory]
         [InlineData("TextArm", 5, typeof(PrismaticComponent))]
         [InlineData("DiffArm", 2, typeof(RevoluteComponent))]

@@ -187,6 +187,14 @@ namespace EyeSim.Robots
                 // Fixed gripper scale, independent of the segment radius.
                 gripObj.transform.localScale = new Vector3(0.05f, 0.05f, 0.05f);
 
+                // Trigger colliders and a kinematic body let the gripper sense and hold what it
+                // touches; it takes the servo after the joints.
+                foreach (Collider col in gripObj.GetComponentsInChildren<Collider>(true))
+                    col.isTrigger = true;
+                Rigidbody rb = gripObj.GetComponent<Rigidbody>();
+                if (rb == null) rb = gripObj.AddComponent<Rigidbody>();
+                rb.isKinematic = true;
+                jointList.Add(gripObj.AddComponent<GripperComponent>());
             }
             // This runs after the whole chain is built, so the controller never sees a partial
             // list.
