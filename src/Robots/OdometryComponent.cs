@@ -91,7 +91,7 @@ namespace EyeSim.Robots
 
             // Position moves along the half-rotated heading, which matches the midpoint rule
             // above.
-            Quaternion direction = orientation * (delta.Pow(0.5f));
+            Quaternion direction = orientation * (delta.Pow(0.5f * dt));
 
             AddPosition(direction * (linear * dt));
             // The turn is scaled by dt with Pow; the linear term is scaled by dt separately.
