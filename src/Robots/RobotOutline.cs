@@ -51,12 +51,13 @@ namespace EyeSim.Robots
         }
 
         /// <summary>
-        /// Shows this outline as the current one, hiding a different previous holder first.
+        /// Shows this outline as the current one; a different previous holder stays shown only
+        /// where it holds the secondary slot.
         /// </summary>
         public static void ShowOnly(RobotOutline outline, Color color)
         {
             if (current != null && current != outline)
-                current.Hide();
+                current.IsShown = current == secondary;
             current = outline;
             if (outline != null)
             {
@@ -75,12 +76,12 @@ namespace EyeSim.Robots
 
         /// <summary>
         /// Shows this outline in the secondary slot. Only one robot may claim it at a time: showing one
-        /// hides a different previous holder first.
+        /// takes it from a different previous holder, which stays shown only where it is current.
         /// </summary>
         public static void ShowSecondary(RobotOutline outline, Color color)
         {
             if (secondary != null && secondary != outline)
-                secondary.Hide();
+                secondary.IsShown = secondary == current;
             secondary = outline;
             if (outline != null)
             {
