@@ -3,6 +3,7 @@ using System.Linq;
 using EyeSim;
 using EyeSim.Import;
 using EyeSim.Robots;
+using StandIn;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -54,17 +55,24 @@ namespace Tests
             Assert.Equal(parts, robot.GetComponentsInChildren(part, true).Length);
         }
 
-        [Fact]
-        public void ARobotFileThatFailsIsReportedAndNotLoaded()
+        // A required line missing fails the file, and no half-built robot stays among the templates.
+        [Theory]
+        [InlineData("Robots/noaxis.robi", "axis property is required")]
+        [InlineData("Robots/nowheel.robi", "no 'wheel' line")]
+        [InlineData("Robots/noarm.robi", "no 'parameters' line")]
+        public void ARobotFileThatFailsIsReportedAndNotLoaded(string file, string error)
         {
             Scene.Start();
             int loaded = ObjectManager.Instance.RobotPrefabs.Count;
-            ImportWrapper.ImportRobot(TestSetup.DataFile("Robots/noaxis.robi"));
+            int templates = ObjectManager.Instance.ObjectPrefabContainer.childCount;
+            ImportWrapper.ImportRobot(TestSetup.DataFile(file));
+            Player.Step(1, Scene.Frame);
             try
             {
                 Assert.Equal(loaded, ObjectManager.Instance.RobotPrefabs.Count);
+                Assert.Equal(templates, ObjectManager.Instance.ObjectPrefabContainer.childCount);
                 string message = Ui.Find("Windows/ErrorWindow/Message").GetComponent<TMP_Text>().text;
-                Assert.Contains("axis property is required", message);
+                Assert.Contains(error, message);
             }
             finally
             {

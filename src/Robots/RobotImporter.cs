@@ -260,7 +260,17 @@ namespace EyeSim.Robots
                     case "DIFFERENTIAL_MANIPULATOR_DRIVE":
                         // Diff drive chassis + articulated arm on top
                         Robot diffManipRobot = new DifferentialDriveRobotImporter(this).LoadDiffDriveRobot(parser);
-                        new ManipulatorTextImporter(this).AttachManipulatorToRobot(diffManipRobot, parser);
+                        try
+                        {
+                            new ManipulatorTextImporter(this).AttachManipulatorToRobot(diffManipRobot, parser);
+                        }
+                        catch (Exception)
+                        {
+                            // The chassis without its arm is removed, so a failed import leaves no
+                            // template.
+                            UnityEngine.Object.Destroy(diffManipRobot.gameObject);
+                            throw;
+                        }
                         return diffManipRobot;
                     case "MANIPULATOR_DRIVE":
                         return new ManipulatorTextImporter(this).LoadManipulatorRobot(parser);
@@ -269,9 +279,10 @@ namespace EyeSim.Robots
                         break;
                 }
             }
-            catch (KeyNotFoundException)
+            catch (KeyNotFoundException) when (!parser.HasKeyword("drive"))
             {
-                // No drive argument — fall back to differential drive
+                // No drive argument — fall back to differential drive. A line missing further in
+                // fails the import.
             }
 
             // Fallback: differential drive
@@ -585,7 +596,7 @@ namespace EyeSim.Robots
                         t.gameObject.layer = vehicleLayer;
                     }
                 }
-                catch (ObjectImportFailedException)
+                catch (Exception)
                 {
                     UnityEngine.Object.Destroy(robot.gameObject);
                     throw;
