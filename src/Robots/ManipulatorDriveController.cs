@@ -37,7 +37,7 @@ namespace EyeSim.Robots
         }
 
         // Raw continuous angle setter for CLI ArmSet command
-        // Revolute: value is forwarded as a position command. Prismatic: value is meters (extension).
+        // Revolute: value is degrees. Prismatic: value is meters (extension).
         public void SetServoAngle(int servo, float angle)
         {
             if (servo < 0 || servo >= joints.Count) return;
@@ -45,10 +45,8 @@ namespace EyeSim.Robots
             Component targetJoint = joints[servo];
             if (targetJoint == null) return;
 
-            // The float is truncated to int and then treated as a 0..255 command, so 12.9 becomes
-            // 12.
             if (targetJoint is RevoluteComponent revolute)
-                revolute.SetPosition((int)angle);
+                revolute.SetAngle(angle);
             else if (targetJoint is PrismaticComponent prismatic)
                 prismatic.SetExtension(angle);
             // gripper ignores this; its open/close is bool-based via the CLI open/close command

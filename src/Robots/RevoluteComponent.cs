@@ -43,6 +43,12 @@ namespace EyeSim.Robots
             targetAngle = Mathf.Lerp(minAngle, maxAngle, normalized);
         }
 
+        public void SetAngle(float targetAngleDegrees)
+        {
+            // Degree-based commands are clamped to the angle limits.
+            targetAngle = Mathf.Clamp(targetAngleDegrees, minAngle, maxAngle);
+        }
+
         private void Update()
         {
             // Stops within 0.01 degrees. There is no motion while the anchor is unset.
