@@ -35,6 +35,7 @@ namespace EyeSim.Robi
         public override DriveDTO ReadJson(JsonReader reader, Type objectType,
             DriveDTO existingValue, bool hasExistingValue, JsonSerializer serializer)
         {
+            if (reader.TokenType == JsonToken.Null) return null;
             var obj = JObject.Load(reader);
             string type = obj["type"]?.Value<string>();
 
@@ -69,6 +70,7 @@ namespace EyeSim.Robi
         public override SensorDTO ReadJson(JsonReader reader, Type objectType,
             SensorDTO existingValue, bool hasExistingValue, JsonSerializer serializer)
         {
+            if (reader.TokenType == JsonToken.Null) return null;
             var obj = JObject.Load(reader);
             string type = obj["type"]?.Value<string>();
 
@@ -97,6 +99,7 @@ namespace EyeSim.Robi
         public override JointDTO ReadJson(JsonReader reader, Type objectType,
             JointDTO existingValue, bool hasExistingValue, JsonSerializer serializer)
         {
+            if (reader.TokenType == JsonToken.Null) return null;
             var obj = JObject.Load(reader);
             string type = obj["type"]?.Value<string>();
 
@@ -124,6 +127,7 @@ namespace EyeSim.Robi
         public override ColliderDTO ReadJson(JsonReader reader, Type objectType,
             ColliderDTO existingValue, bool hasExistingValue, JsonSerializer serializer)
         {
+            if (reader.TokenType == JsonToken.Null) return null;
             var obj = JObject.Load(reader);
             string type = obj["type"]?.Value<string>();
 

@@ -50,6 +50,8 @@ namespace EyeSim.Robots.Data
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
+            // An explicit null leaves the member null.
+            if (reader.TokenType == JsonToken.Null) return null;
             // The object is loaded in full first because the type key may come after the other
             // properties in the file.
             JObject obj = JObject.Load(reader);
