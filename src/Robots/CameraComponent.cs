@@ -204,5 +204,19 @@ namespace EyeSim.Robots
                 camera.enabled = false;
             }
         }
+
+        /// <summary>
+        /// A released camera keeps its frame readable, so the textures are freed only with the
+        /// camera itself.
+        /// </summary>
+        private void OnDestroy()
+        {
+            if (renderTexture != null)
+            {
+                renderTexture.Release();
+                Destroy(renderTexture);
+            }
+            if (texture != null) Destroy(texture);
+        }
     }
 }
