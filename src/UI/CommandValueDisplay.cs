@@ -123,9 +123,10 @@ namespace EyeSim.UI
         /// </summary>
         public void OnPointerClick(PointerEventData eventData)
         {
-            if (_activeCommandValueDisplay != this)
+            // The Unity null check, not ?., skips a row that was destroyed while it was the open one.
+            if (_activeCommandValueDisplay != this && _activeCommandValueDisplay != null)
             {
-                _activeCommandValueDisplay?.HideParameters();
+                _activeCommandValueDisplay.HideParameters();
             }
             
             if (parametersShown)
