@@ -91,6 +91,8 @@ namespace Tests
                 Assert.Equal("", Settings.GetDirectory(Settings.DirectoryKind.Object));
                 Dialog.Answer(home, () => folders.Find("Object/Browse").GetComponent<Button>().onClick.Invoke());
                 Assert.Equal(home, Settings.GetDirectory(Settings.DirectoryKind.Object));
+                Dialog.Answer("", () => folders.Find("Object/Browse").GetComponent<Button>().onClick.Invoke());   // cancelled
+                Assert.Equal(home, Settings.GetDirectory(Settings.DirectoryKind.Object));
 
                 window.Find("Tabs/Interpreter").GetComponent<Button>().onClick.Invoke();
                 TMP_InputField pythonField = window.Find("InterpreterContent/Python").GetComponentInChildren<TMP_InputField>();

@@ -82,8 +82,8 @@ namespace EyeSim.UI
         {
             string cwd = Settings.StartDirectoryFor(kind);
             var paths = StandaloneFileBrowser.OpenFolderPanel("Select a folder", cwd, false);
-            // A cancelled dialog returns no paths, which becomes "" and so clears the setting.
-            OnComplete(paths.Length > 0 ? paths[0] : "");
+            // A cancelled dialog returns no path, or an empty one, and leaves the setting as it is.
+            if (paths.Length > 0 && paths[0].Length > 0) OnComplete(paths[0]);
         }
 
         /// <summary>Set the directory. Empty clears; an existing folder
