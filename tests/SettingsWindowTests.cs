@@ -98,6 +98,10 @@ namespace Tests
                 TMP_InputField pythonField = window.Find("InterpreterContent/Python").GetComponentInChildren<TMP_InputField>();
                 pythonField.onEndEdit.Invoke(python);
                 Assert.True(apply.interactable);
+                // The terminal is a program: its Browse asks for a file.
+                string asked = Dialog.Answer(python, () => window.Find("InterpreterContent/Terminal/Browse").GetComponent<Button>().onClick.Invoke());
+                Assert.StartsWith("[Open file]", asked);
+                Assert.Equal(python, window.Find("InterpreterContent/Terminal").GetComponentInChildren<TMP_InputField>().text);
                 Assert.Equal(before, Settings.PythonPath);
                 window.Find("Cancel").GetComponent<Button>().onClick.Invoke();
                 Assert.Equal(before, Settings.PythonPath);

@@ -77,7 +77,7 @@ namespace EyeSim.UI
 
         public void OpenTerminalBrowser()
         {
-            Singleton<UIManager>.Instance.OpenFolderBrowserAsync(SetTerminalPath);
+            Singleton<UIManager>.Instance.OpenFileBrowserAsync(SetTerminalPath);
         }
 
         public void OpenPythonBrowser()
