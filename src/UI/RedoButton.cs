@@ -27,6 +27,16 @@ namespace EyeSim.UI
         }
 
         /// <summary>
+        /// CommandManager is static and outlives the button, so the handlers are removed with it.
+        /// </summary>
+        void OnDestroy()
+        {
+            CommandManager.OnDispatch -= UpdateValid;
+            CommandManager.OnRedo -= UpdateValid;
+            CommandManager.OnUndo -= UpdateValid;
+        }
+
+        /// <summary>
         /// Redoes the next command on the CommandManager redo stack and updates the button's interactbility.
         /// </summary>
         public void Redo()

@@ -27,6 +27,16 @@ namespace EyeSim.UI
         }
 
         /// <summary>
+        /// CommandManager is static and outlives the button, so the handlers are removed with it.
+        /// </summary>
+        void OnDestroy()
+        {
+            CommandManager.OnDispatch -= UpdateValid;
+            CommandManager.OnRedo -= UpdateValid;
+            CommandManager.OnUndo -= UpdateValid;
+        }
+
+        /// <summary>
         /// Undoes the last command on the CommandManager undo stack and updates the button's interactbility.
         /// </summary>
         public void Undo()
