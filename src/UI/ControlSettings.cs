@@ -108,8 +108,8 @@ namespace EyeSim.UI
 
             // The layout group on this object is reused if present, so a second build does not add
             // a duplicate component.
-            var vlg = gameObject.GetComponent<VerticalLayoutGroup>()
-                   ?? gameObject.AddComponent<VerticalLayoutGroup>();
+            var vlg = gameObject.GetComponent<VerticalLayoutGroup>();
+            if (vlg == null) vlg = gameObject.AddComponent<VerticalLayoutGroup>();
             vlg.padding              = new RectOffset(8, 8, 8, 8);
             vlg.spacing              = 3f;
             vlg.childAlignment       = TextAnchor.UpperLeft;
