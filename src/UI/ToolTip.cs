@@ -67,6 +67,11 @@ namespace EyeSim.UI
             {
                 if (!tooltipOpen)
                 {
+                    // A hover timer still pending is stopped here, as OpenTooltip drops its handle.
+                    if (openTooltipTimer != null)
+                    {
+                        StopCoroutine(openTooltipTimer);
+                    }
                     x = eventData.position.x;
                     y =eventData.position.y;
                     OpenTooltip();
