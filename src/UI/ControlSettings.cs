@@ -366,9 +366,10 @@ namespace EyeSim.UI
             };
 
             // A click only arms the rebind. Update performs the binding on the next key press, and
-            // a second row clicked earlier is replaced.
+            // a row clicked earlier is replaced and shows its saved key again.
             row2.Btn.onClick.AddListener(() =>
             {
+                rebindingRow?.SetDisplay(Settings.GetString(rebindingKey));
                 rebindingRow = row2;
                 rebindingKey = settingKey;
                 row2.SetDisplay("…");
