@@ -41,9 +41,9 @@ namespace EyeSim.Robots
                     int groupNum = int.Parse(psdArgs.Values[1]);
                     string name = psdArgs.Values[2];
 
-                    GameObject o = new GameObject(name);
-                    o.transform.SetParent(psdRoot.transform);
-                    o.layer = robot.gameObject.layer;
+                    GameObject sensorObj = new GameObject(name);
+                    sensorObj.transform.SetParent(psdRoot.transform);
+                    sensorObj.layer = robot.gameObject.layer;
 
                     // psd mount_x mount_y mount_z tilt pan roll
                     float tx = float.Parse(psdArgs.Values[3]) / 1000f; // right
@@ -56,19 +56,19 @@ namespace EyeSim.Robots
                     // The file gives x right, y forward and z up in millimetres, while Unity's Y
                     // axis is up, so y and z swap places; a mount of 120 40 80 ends up at (0.12,
                     // 0.08, 0.04) metres.
-                    o.transform.localPosition = new Vector3(tx, tz, ty);
+                    sensorObj.transform.localPosition = new Vector3(tx, tz, ty);
                     // Tilt goes to the X axis, roll to Unity's vertical Y and pan to Z. Keep this
                     // order in step with the lidar and camera mounts so all sensors read a file
                     // the same way.
-                    o.transform.localRotation = Quaternion.Euler(tilt, roll, pan);
+                    sensorObj.transform.localRotation = Quaternion.Euler(tilt, roll, pan);
 
-                    PSDComponent psd = o.AddComponent<PSDComponent>();
+                    PSDComponent psd = sensorObj.AddComponent<PSDComponent>();
                     psd.Name = name;
                     // The range here is 10, while the legacy SetPSD uses 2000.
                     psd.maxRange = 10f;
 
                     // Add the visualization child object.
-                    AttachVisualizationLine(psd, o);
+                    AttachVisualizationLine(psd, sensorObj);
 
                     controller.AddSensor(psd, groupNum);
                 }
@@ -295,15 +295,15 @@ namespace EyeSim.Robots
         /// </summary>
         public bool SetPSD(Robot robot, FileParser parser)
         {
-            GameObject o = new GameObject();
-            o.transform.SetParent(robot.transform);
+            GameObject psdRoot = new GameObject();
+            psdRoot.transform.SetParent(robot.transform);
             try
             {
                 foreach (Arguments psdArgs in parser.GetArgumentsList("psd"))
                 {
-                    GameObject o2 = new GameObject();
-                    o2.transform.SetParent(o.transform);
-                    PSDComponent psd = o2.AddComponent<PSDComponent>();
+                    GameObject sensorObj = new GameObject();
+                    sensorObj.transform.SetParent(psdRoot.transform);
+                    PSDComponent psd = sensorObj.AddComponent<PSDComponent>();
                     psd.Name = psdArgs.Values[2];
                     psd.maxRange = 2000f;
                     psd.gameObject.name = psdArgs.Values[2];
@@ -649,9 +649,9 @@ namespace EyeSim.Robots
                 // against the robot file.
                 if (wheelArgs.Length == 6)
                 {
-                    if (PathResolver.TryResolve(wheelArgs.Values[5], parser.path, out string path2))
+                    if (PathResolver.TryResolve(wheelArgs.Values[5], parser.path, out string wheelModelPath))
                     {
-                        GameObject wheelObj = robotImporter.GetWheel(path2);
+                        GameObject wheelObj = robotImporter.GetWheel(wheelModelPath);
                         wheelObj.transform.SetParent(rightWheel.transform);
                     }
                     else
@@ -1102,9 +1102,9 @@ namespace EyeSim.Robots
                 {
                     foreach (Arguments thruster in parser.GetArgumentsList("thruster"))
                     {
-                        int num = int.Parse(thruster.Values[1]);
+                        int thrusterNumber = int.Parse(thruster.Values[1]);
                         string name = thruster.Values[2];
-                        float d = Parse.ScaledFloat(thruster.Values[3]);
+                        float diameter = Parse.ScaledFloat(thruster.Values[3]);
                         float rpm = float.Parse(thruster.Values[4]);
 
                         GameObject thrusterObj = new GameObject(name);
@@ -1115,17 +1115,17 @@ namespace EyeSim.Robots
                         float tz = float.Parse(thruster.Values[7]) / 1000;
                         // The file yaw is shifted by -90 degrees before it lands on Unity's X
                         // axis, so a file yaw of 90 gives no X rotation.
-                        float tyr = float.Parse(thruster.Values[8]) - 90;
-                        float typ = float.Parse(thruster.Values[9]);
-                        float trl = float.Parse(thruster.Values[10]);
+                        float yaw = float.Parse(thruster.Values[8]) - 90;
+                        float pitch = float.Parse(thruster.Values[9]);
+                        float roll = float.Parse(thruster.Values[10]);
 
                         // The thruster mount uses the same swap: file x, y, z in millimetres
                         // become Unity (x, z, y) in metres.
                         thrusterObj.transform.localPosition = new Vector3(tx, tz, ty);
-                        thrusterObj.transform.localRotation = Quaternion.Euler(tyr, trl, typ);
+                        thrusterObj.transform.localRotation = Quaternion.Euler(yaw, roll, pitch);
 
                         ThrusterComponent tc = thrusterObj.AddComponent<ThrusterComponent>();
-                        tc.diameter = d;
+                        tc.diameter = diameter;
                         tc.maxRPM = rpm;
 
                         SphereCollider sc = thrusterObj.GetComponent<SphereCollider>();
@@ -1133,12 +1133,12 @@ namespace EyeSim.Robots
                         // Thruster spheres are triggers sized to the thruster diameter, so they
                         // take no part in physical collisions.
                         sc.isTrigger = true;
-                        sc.radius = d / 2f;
+                        sc.radius = diameter / 2f;
 
                         // Thruster numbers in the file are 1-based and place each thruster by
                         // slot, not by line order. Gaps stay null, a number of 0 or less is
                         // dropped, and a repeated number keeps the last line.
-                        int listIndex = num - 1;
+                        int listIndex = thrusterNumber - 1;
                         if (listIndex >= 0)
                         {
                             while (thrusters.Count <= listIndex) thrusters.Add(null);
@@ -1161,11 +1161,11 @@ namespace EyeSim.Robots
             {
                 try
                 {
-                    float v = float.Parse(parser.GetArguments("buoyancy").Values[1]);
-                    Buoyancy b = robot.gameObject.AddComponent<Buoyancy>();
-                    b.volume = v;
+                    float volume = float.Parse(parser.GetArguments("buoyancy").Values[1]);
+                    Buoyancy buoyancy = robot.gameObject.AddComponent<Buoyancy>();
+                    buoyancy.volume = volume;
                     // Two slices per axis are used for the buoyancy sampling.
-                    b.slicesPerAxis = 2;
+                    buoyancy.slicesPerAxis = 2;
                     return true;
                 }
                 catch (KeyNotFoundException)
