@@ -52,8 +52,7 @@ namespace EyeSim.Robots
 
             // The reference length uses limb 0's entries 0 and 2. Each limb must have at least
             // four entries, or indexing throws.
-            var baseLimb = allLimbs[0][0];
-            float robotReferenceLength = baseLimb.Initial + allLimbs[0][2].Initial;
+            float robotReferenceLength = allLimbs[0][0].Initial + allLimbs[0][2].Initial;
             // Below 1 mm the reference falls back to 50 mm.
             if (robotReferenceLength < 1f) robotReferenceLength = ReferenceBaseLengthHuman;
 
@@ -73,7 +72,7 @@ namespace EyeSim.Robots
                 var x = limb[0];
                 var r = limb[1];
                 var descent = limb[2];
-                var grip = limb[3];
+                var twist = limb[3];
 
                 float h = x.Initial + descent.Initial;
                 // The length is the sum of entry 0 and entry 2; if that is under 1 mm it falls
@@ -165,11 +164,11 @@ namespace EyeSim.Robots
 
                 // JOINT GRIP AXIS
                 // DH alpha/twist is applied after X/theta on the tip handoff, around local Z.
-                if (grip.Initial != 0f)
+                if (twist.Initial != 0f)
                 {
                     // The twist is applied on the tip, so later limbs inherit it but this limb
                     // does not turn.
-                    jointAnchor.transform.localEulerAngles = new Vector3(0f, 0f, grip.Initial);
+                    jointAnchor.transform.localEulerAngles = new Vector3(0f, 0f, twist.Initial);
                 }
 
                 // THE VISUAL SPHERE OBJECT IS RENDERED ON EVERY JOINT (PRISMATIC AND SPHERICAL)
@@ -194,7 +193,7 @@ namespace EyeSim.Robots
 
                 // The gripper scale follows the last limb's tapered radius: 1.7 times base ×
                 // 0.9^(n-1).
-                float finalRadius = baseRadius * Mathf.Pow(0.9f, allLimbs.Length - 1);
+                float finalRadius = baseRadius * Mathf.Pow(LimbRadiusShrink, allLimbs.Length - 1);
                 float fallbackGripperScale = finalRadius * 1.7f;
 
                 gripperObj.transform.localScale = new Vector3(
