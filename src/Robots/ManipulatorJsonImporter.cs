@@ -20,8 +20,8 @@ namespace EyeSim.Robots
             robotObj.transform.SetParent(ObjectManager.Instance.ObjectPrefabContainer);
             robotObj.transform.position = Vector3.zero;
 
-            ManipulatorRobot robotAttributes = robotObj.AddComponent<ManipulatorRobot>();
-            robotAttributes.name = robiFileDto.Name;
+            ManipulatorRobot robot = robotObj.AddComponent<ManipulatorRobot>();
+            robot.name = robiFileDto.Name;
 
             // Attach a RadioController to deal with setup command from location server
             robotObj.AddComponent<RadioController>();
@@ -40,12 +40,12 @@ namespace EyeSim.Robots
                 GameObject gripperPrefab = Resources.Load<GameObject>("Gripper");
                 GameObject basePrefab = Resources.Load<GameObject>("RobotBase");
 
-                BuildArm(robotAttributes, rawManip, basePrefab, armComponentPrefab, sphereJointPrefab, gripperPrefab);
+                BuildArm(robot, rawManip, basePrefab, armComponentPrefab, sphereJointPrefab, gripperPrefab);
 
                 // Only the successful build sets this and returns the robot; otherwise execution
                 // falls through to the error path.
-                robotAttributes.verticalOffset = 0.01f;
-                return robotAttributes;
+                robot.verticalOffset = 0.01f;
+                return robot;
             }
 
             Debug.LogError("JSON states manipulator, but no manipulator data inside.");
