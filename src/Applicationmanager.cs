@@ -241,11 +241,11 @@ namespace EyeSim
                 bool connected = false;
                 // Captures connected by reference; the handler fires for every client, so it only
                 // counts the robot it was created for.
-                void localAction(Robot connectedRobot) {
+                void OnRobotConnected(Robot connectedRobot) {
                     if (connectedRobot == targetRobot) // our own connection
                         connected = true;
                 }
-                server.OnClientConnected += localAction;
+                server.OnClientConnected += OnRobotConnected;
 
                 // ── 2. Start the process
                 Debug.Log($"[AppManager] Launching '{programPath}' for robot '{targetRobot.name}'");
@@ -257,7 +257,7 @@ namespace EyeSim
                     failedPrograms.Add($"{Path.GetFileName(programPath)} — could not be started");
                     // The handler is removed on every path so later launches do not keep flipping
                     // this iteration's flag.
-                    server.OnClientConnected -= localAction;
+                    server.OnClientConnected -= OnRobotConnected;
                     continue;
                 }
 
@@ -307,7 +307,7 @@ namespace EyeSim
 
                 // Unsubscribed before the next program starts, which is why programs launch
                 // strictly one after another.
-                server.OnClientConnected -= localAction;
+                server.OnClientConnected -= OnRobotConnected;
 
                 if (connected) {
                     Debug.Log($"[AppManager] Robot '{targetRobot.name}' (PID {launchedPid}) connected successfully after {elapsed:F1}s.");
