@@ -714,7 +714,7 @@ public class LCDCanvasTest : MonoBehaviour
         pixelBuffer = new Color32[W * H];
         for (int i = 0; i < pixelBuffer.Length; i++) pixelBuffer[i] = black;
         cursorX = StartX;
-        cursorY = 6;
+        cursorY = StartY;
 
         if (pixelSurface)
         {
@@ -832,7 +832,7 @@ public class LCDCanvasTest : MonoBehaviour
         Color32 c = isBlack ? black : new Color32(0, 0, 0, 0);
         for (int i = 0; i < pixelBuffer!.Length; i++) pixelBuffer[i] = c;
         cursorX = StartX;
-        cursorY = 6;
+        cursorY = StartY;
         Render();
     }
 
