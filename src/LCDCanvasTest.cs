@@ -1000,7 +1000,7 @@ public class LCDCanvasTest : MonoBehaviour
                 SetPixelDirect(cxpx + y, cypx - x, col); SetPixelDirect(cxpx - y, cypx - x, col);
             }
             x++;
-            if (d > 0) { y--; d = d + 4 * (x - y) + StartX; }
+            if (d > 0) { y--; d = d + 4 * (x - y) + 10; }
             else { d = d + 4 * x + 6; }
         }
         Render();
