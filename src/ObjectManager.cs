@@ -114,7 +114,7 @@ namespace EyeSim
 
             // Runtime-imported objects and robots are added to the prefab lists, so later name
             // lookups can find them.
-            ImportWrapper.OnInanimateObjectLoaded += AddInanmiateObjectPrefabToList;
+            ImportWrapper.OnInanimateObjectLoaded += AddInanimateObjectPrefabToList;
             ImportWrapper.OnRobotLoaded += AddRobotToPrefabList;
         }
 
@@ -189,7 +189,7 @@ namespace EyeSim
                 ImportWrapper.ImportInanimateObject(path);
         }
 
-        public void AddInanmiateObjectPrefabToList(InanimateObject inanimateObject)
+        public void AddInanimateObjectPrefabToList(InanimateObject inanimateObject)
         {
             inanimateObjectPrefabs.Add(inanimateObject);
             onCustomObjectLoaded?.Invoke(inanimateObject);
