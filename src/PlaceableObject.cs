@@ -306,7 +306,7 @@ namespace EyeSim
         {
             Quaternion yaw = Quaternion.Euler(0f, transform.eulerAngles.y, 0f);
             // Without an ObjectManager the mask is 0, so ~0 lets every layer support the object.
-            int ignoreWalls = ObjectManager.Instance != null ? ObjectManager.Instance.IgnorePlacementCollision.value : 0;
+            int ignoredLayers = ObjectManager.Instance != null ? ObjectManager.Instance.IgnorePlacementCollision.value : 0;
             // The ray starts just above the cursor point, so a surface overhead, such as a table
             // over the cursor, is not taken for a support.
             float rayTop = cursorGroundPoint.y + PlacementClearance;
@@ -315,7 +315,7 @@ namespace EyeSim
             {
                 Vector3 sampleXZ = cursorGroundPoint + yaw * new Vector3(point.localXZ.x, 0f, point.localXZ.y);
                 // Colliders on ignored layers never support the object.
-                if (TryHighestSurface(new Vector3(sampleXZ.x, rayTop, sampleXZ.z), ~ignoreWalls, out float floorY))
+                if (TryHighestSurface(new Vector3(sampleXZ.x, rayTop, sampleXZ.z), ~ignoredLayers, out float floorY))
                     support = Mathf.Max(support, floorY - point.undersideY);
             }
             // No floor anywhere under the footprint: the object comes to rest at the cursor's own height.
