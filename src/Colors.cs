@@ -8,7 +8,7 @@ namespace EyeSim
         public static float HexToFloat (byte value)
         {
             // Maps 0–255 onto 0–1, e.g. 204 gives 0.8.
-            return (float)value / 255f;
+            return value / 255f;
         }
 
         // Default palette colors
