@@ -266,17 +266,17 @@ namespace EyeSim.UI
             var corners = new Vector3[4];
             anchor.GetWorldCorners(corners);
             // The anchor's bottom-left corner (corner 0) in host space.
-            Vector3 london = host.InverseTransformPoint(corners[0]);
+            Vector3 bottomLeft = host.InverseTransformPoint(corners[0]);
 
             Rect space = host.rect;
             Vector2 size = panel.rect.size;
             // The panel is shifted left if it would overflow the right edge; if it is wider than
             // the host, xMin wins.
-            float x = Mathf.Clamp(london.x, space.xMin, space.xMax - size.x);
+            float x = Mathf.Clamp(bottomLeft.x, space.xMin, space.xMax - size.x);
             // Two units below the anchor, and raised when its bottom would fall under the host;
             // the pivot is at the top, so y is the panel's top edge.
             float y = Mathf.Clamp(
-                london.y - 2f,
+                bottomLeft.y - 2f,
                 space.yMin + size.y,
                 space.yMax);
             panel.localPosition = new Vector3(x, y, 0f);
