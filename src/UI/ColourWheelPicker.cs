@@ -292,13 +292,12 @@ namespace EyeSim.UI
             // Built lazily on first use and then reused.
             if (wheelTexture != null) return wheelTexture;
 
-            var texture = new Texture2D(TextureSize, TextureSize, TextureFormat.RGBA32, false)
+            wheelTexture = new Texture2D(TextureSize, TextureSize, TextureFormat.RGBA32, false)
             {
                 wrapMode = TextureWrapMode.Clamp,
                 filterMode = FilterMode.Bilinear,
                 name = "ColourWheel"
             };
-            wheelTexture = texture;
 
             var pixels = new Color32[TextureSize * TextureSize];
             // The centre of the pixel grid: 63.5 for 128 pixels, so radius 1 is the rim.
