@@ -7,7 +7,7 @@ namespace EyeSim.UI
     {
         private bool initialized = false;
         private bool isOpen = false;
-        private Tooltip activeToolip;
+        private Tooltip activeTooltip;
         private RectTransform rectTransform;
         private TMP_Text textField;
       
@@ -26,7 +26,7 @@ namespace EyeSim.UI
         {
             if (!initialized) { Initialize(); }
 
-            activeToolip = tooltip;
+            activeTooltip = tooltip;
             isOpen = true;
 
             textField.text = tooltip.Message;
