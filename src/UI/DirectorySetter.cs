@@ -110,9 +110,9 @@ namespace EyeSim.UI
                 {
                     // RefreshSiblings runs after PopulateFromHome so the other rows show the
                     // folders it filled in.
-                    int founded = Settings.PopulateFromHome(value);
+                    int found = Settings.PopulateFromHome(value);
                     RefreshSiblings();
-                    Logger.Info($"Home directory set — auto-filled {founded} sub-folder(s).");
+                    Logger.Info($"Home directory set — auto-filled {found} sub-folder(s).");
                 }
             }
             else
