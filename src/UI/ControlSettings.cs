@@ -359,7 +359,7 @@ namespace EyeSim.UI
             lbl.alignment = TextAlignmentOptions.Center;
             lbl.enableWordWrapping = false;
 
-            var row2 = new KeybindRow
+            var keybindRow = new KeybindRow
             {
                 Btn = go.GetComponent<Button>(),
                 Lbl = lbl
@@ -367,14 +367,14 @@ namespace EyeSim.UI
 
             // A click only arms the rebind. Update performs the binding on the next key press, and
             // a row clicked earlier is replaced and shows its saved key again.
-            row2.Btn.onClick.AddListener(() =>
+            keybindRow.Btn.onClick.AddListener(() =>
             {
                 rebindingRow?.SetDisplay(Settings.GetString(rebindingKey));
-                rebindingRow = row2;
+                rebindingRow = keybindRow;
                 rebindingKey = settingKey;
-                row2.SetDisplay("…");
+                keybindRow.SetDisplay("…");
             });
-            refreshers.Add(() => row2.SetDisplay(Settings.GetString(settingKey)));
+            refreshers.Add(() => keybindRow.SetDisplay(Settings.GetString(settingKey)));
         }
 
         private void ResetBtn()
