@@ -293,7 +293,7 @@ namespace EyeSim.Sim
                     attachedProgramTarget = robot;
                     addedRobots.Add(robot);
 
-                    string imiPath = null;
+                    string programPath = null;
                     if (line.Values.Length >= 8 &&
                         Parse.TryVector3(line.Values[2], line.Values[3], "0", out Vector3 posMm) &&
                         Parse.TryFloat(line.Values[7], out float yaw))
@@ -302,7 +302,7 @@ namespace EyeSim.Sim
                             Convert.EyeSimToUnityPosition(posMm),
                             Convert.EyeSimYawToUnityOrientation(yaw));
                         // The program is taken from Values[8] only when position and yaw parsed.
-                        if (line.Values.Length >= 9) imiPath = line.Values[8];
+                        if (line.Values.Length >= 9) programPath = line.Values[8];
                     }
                     else
                     {
@@ -310,17 +310,17 @@ namespace EyeSim.Sim
                         RaiseError("Expected: " + line.Keyword + " <file.robi> x y z rx ry yaw [program]", parser.path, line.LineNumber);
                     }
 
-                    if (imiPath != null)
+                    if (programPath != null)
                     {
-                        string resolvedProg = PathResolver.Resolve(imiPath, parser.path);
+                        string resolvedProg = PathResolver.Resolve(programPath, parser.path);
                         if (resolvedProg != null)
                         {
                             programs.Add((robot, resolvedProg));
                         }
                         else
                         {
-                            Logger.Error($"[{parser.path}:{line.LineNumber}]: Program not found: {imiPath}");
-                            ImportWrapper.ReportNestedFailure(imiPath);
+                            Logger.Error($"[{parser.path}:{line.LineNumber}]: Program not found: {programPath}");
+                            ImportWrapper.ReportNestedFailure(programPath);
                         }
                     }
 
