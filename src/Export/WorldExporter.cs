@@ -59,8 +59,7 @@ namespace EyeSim.Export
             if (world.SourceHeaderLines != null && world.SourceHeaderLines.Count > 0)
                 return new List<string>(world.SourceHeaderLines);
 
-            List<string> derived = new List<string> { DeriveFloorLine(world) };
-            return derived;
+            return new List<string> { DeriveFloorLine(world) };
         }
 
         private static string DeriveFloorLine(WorldContainer world)
