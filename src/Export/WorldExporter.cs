@@ -107,10 +107,10 @@ namespace EyeSim.Export
             Color color = wall.Color.Value;
             // Thickness comes from the z scale and height from the y scale, both in millimetres.
             // They are written only together with a colour.
-            int width = Mathf.RoundToInt(localScale.z * 1000f);
+            int thickness = Mathf.RoundToInt(localScale.z * 1000f);
             int height = Mathf.RoundToInt(localScale.y * 1000f);
             // Colour channels are written as 0 to 255; for example, r = 0.5 becomes 128.
-            return $"{x1} {z1} {x2} {z2} {width} {height} " +
+            return $"{x1} {z1} {x2} {z2} {thickness} {height} " +
                    $"{Mathf.RoundToInt(color.r * 255)} {Mathf.RoundToInt(color.g * 255)} {Mathf.RoundToInt(color.b * 255)}";
         }
     }
