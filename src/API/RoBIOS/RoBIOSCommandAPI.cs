@@ -712,8 +712,8 @@ namespace EyeSim.API.RoBIOS
                         Debug.Log($"[LIDAR] Robot {robot?.name} has no lidar — returning empty (9999) scan.");
                         int expected = ExpectedPoints(client);
                         var emptyScan = new byte[expected * 4];
-                        var nineThousand = NetworkUtility.IntToNetworkBytes(9999);
-                        for (int i = 0; i < expected; i++) Buffer.BlockCopy(nineThousand, 0, emptyScan, i * 4, 4);
+                        var emptyReading = NetworkUtility.IntToNetworkBytes(9999);
+                        for (int i = 0; i < expected; i++) Buffer.BlockCopy(emptyReading, 0, emptyScan, i * 4, 4);
                         try { Server.WritePacket(client, new Packet(9, emptyScan.Length, emptyScan)); }
                         catch { }   // client gone
                         Complete(false);
