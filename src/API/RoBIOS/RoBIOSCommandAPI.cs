@@ -1166,9 +1166,9 @@ namespace EyeSim.API.RoBIOS
                 short netW = (short)((message.payload[3] << 8) | (message.payload[4] & 0xFF));
 
                 // mm/s -> m/s; the angular sign is flipped.
-                float usetLinearVelocity = netV / 1000f;
+                float userLinearVelocity = netV / 1000f;
                 float userAngularVelocity = -netW;
-                return new VWSetSpeedCommand(vw, usetLinearVelocity, userAngularVelocity);
+                return new VWSetSpeedCommand(vw, userLinearVelocity, userAngularVelocity);
             }
 
             private VWGetSpeedCommand VWGetSpeed(IVWDrive vw, ControlMessage message)
