@@ -958,10 +958,10 @@ namespace EyeSim.API.RoBIOS
                 public override void Execute()
                 {
                     base.Execute();
-                    var others = Singleton<ObjectManager>.Instance.GetAllRobots();
+                    var robots = Singleton<ObjectManager>.Instance.GetAllRobots();
                     var reply = new List<byte>();
-                    reply.AddRange(NetworkUtility.IntToNetworkBytes(others.Count));
-                    foreach (var r in others) reply.AddRange(NetworkUtility.IntToNetworkBytes(r.id));
+                    reply.AddRange(NetworkUtility.IntToNetworkBytes(robots.Count));
+                    foreach (var r in robots) reply.AddRange(NetworkUtility.IntToNetworkBytes(r.id));
                     Server.WritePacket(client, new Packet(9, reply.Count, reply.ToArray()));
                     Complete(true);
                 }
