@@ -238,8 +238,8 @@ namespace EyeSim.API.RoBIOS
                     }
                     try
                     {
-                        byte[] b = NetworkUtility.IntToNetworkBytes(mask);
-                        Server.WritePacket(client, new Packet(9, b.Length, b));
+                        byte[] reply = NetworkUtility.IntToNetworkBytes(mask);
+                        Server.WritePacket(client, new Packet(9, reply.Length, reply));
                     }
                     catch { }
                     Complete(true);
@@ -259,8 +259,8 @@ namespace EyeSim.API.RoBIOS
                     int has = (robot != null && robot.PendingKeyMask != 0) ? 1 : 0;
                     try
                     {
-                        byte[] b = NetworkUtility.IntToNetworkBytes(has);
-                        Server.WritePacket(client, new Packet(9, b.Length, b));
+                        byte[] reply = NetworkUtility.IntToNetworkBytes(has);
+                        Server.WritePacket(client, new Packet(9, reply.Length, reply));
                     }
                     catch { }
                     Complete(true);
