@@ -526,7 +526,7 @@ namespace EyeSim.Networking
             byte[] buffer = new byte[packet.dataSize + Packet.HeaderSize];
             int netSize = IPAddress.HostToNetworkOrder(packet.dataSize);
 
-            buffer[0] = System.Convert.ToByte(packet.packetType);
+            buffer[0] = packet.packetType;
             BitConverter.GetBytes(netSize).CopyTo(buffer, 1);
             if (packet.dataSize > 0)
             {
