@@ -194,10 +194,10 @@ namespace EyeSim.Robots
                 // The gripper scale follows the last limb's tapered radius: 1.7 times base ×
                 // 0.9^(n-1).
                 float finalRadius = baseRadius * Mathf.Pow(LimbRadiusShrink, allLimbs.Length - 1);
-                float fallbackGripperScale = finalRadius * 1.7f;
+                float gripperScale = finalRadius * 1.7f;
 
                 gripperObj.transform.localScale = new Vector3(
-                    fallbackGripperScale, fallbackGripperScale, fallbackGripperScale);
+                    gripperScale, gripperScale, gripperScale);
 
                 var gripperBody = gripperObj.GetComponent<Rigidbody>();
                 if (gripperBody == null)
